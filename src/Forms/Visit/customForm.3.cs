@@ -19,7 +19,6 @@ using ZXing;
 using SolriRel.Tools;
 using SolriRel.Tools.DataControls;
 using SolriRel.Adapters.Custom;
-using SolriRel.Adapters.Data;
 
 
 namespace SolriRel.Forms.Visit

@@ -8,9 +8,7 @@ using Android.Widget;
 using Android.Graphics;
 using Android.Content;
 using Android.Content.PM;
-using Android.Bluetooth;
 
-using ZXing.Net.Mobile.Android;
 using System.Xml;
 using SignatureCapture.Library;
 

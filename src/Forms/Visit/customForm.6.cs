@@ -6,13 +6,10 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Webkit;
 using ZXing.Mobile;
 using SolriRel.Tools;
 using SolriRel.Tools.DataControls;
 using SolriRel.Adapters.Custom;
-using SolriRel.Models;
-using SolriRel.Resources.EXModels;
 
 namespace SolriRel.Forms.Visit
 {

@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Android.Media;
 using System.Data;
 using SolriRel.Adapters.Custom;
 using SolriRel.Tools;

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Android.Media;
 using SolriRel.Adapters.Custom;
 using SolriRel.Tools;
 using SolriRel.Adapters;
