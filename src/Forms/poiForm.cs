@@ -436,11 +436,11 @@ namespace SolriRel.Forms
                         {
                             using (DataSet ds_files = Tools.DataTools.ConvertToDataSet("route.xml"))
                             {
-                                if (ds == null)
+                                if (ds_files == null)
                                 {
                                     throw new Exception(Tools.Messages.WARN_FILENOTFOUND());
                                 }
-                                if (ds.Tables.Count == 0)
+                                if (ds_files.Tables.Count == 0)
                                 {
                                     throw new Exception(Tools.Messages.WARN_FILENOTFOUND());
                                 }

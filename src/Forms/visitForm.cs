@@ -473,8 +473,9 @@ namespace SolriRel.Forms
                             App.Current.iscustommulti = false;
                             App.Current.isaftervisitactive = false;
                             // Sets isvisitfirstscreen, and keeps isaftervisitactive false, for the
-                            // form opened on the first visit.
+                            // form opened on the first visit. Clearing isfirstvisit opens it once.
                             App.Current.isvisitfirstscreen = true;
+                            App.Current.isfirstvisit = false;
                             activity.StartActivity(myIntent);
 
                             if (progress != null) { progress.Dismiss(); progress.Dispose(); }

@@ -1128,7 +1128,9 @@ namespace SolriRel.Adapters.Custom
 											childdialog.dlg.DismissEvent += delegate(object s1, EventArgs e1)
 												{
 													_isnumericdialogopen = false;
-													childdialog.Dispose();
+													// Cancel raises CancelEvent first, which has already disposed it.
+													if (childdialog != null)
+														childdialog.Dispose();
 													childdialog = null;
 													if (item1.childvalues != null)
 													{

@@ -258,7 +258,7 @@ namespace SolriRel.Forms.Visit
 
                             // The statement has 30 placeholders for 30 named columns: 4 keys,
                             // layoutid, 3 master ids, 5 int, 5 double, 3 checkbox, 3 text, 3 date,
-                            // then notval, issend and rtyp. Every branch below adds 30 parameters,
+                            // then notval, rtyp and issend. Every branch below adds 30 parameters,
                             // and that count must keep matching the placeholders.
                             query.Sp_Prepare("insert into OutMobileData(uniqueid, poiid, keyid, formid, " +
                                                                                             " layoutid, masterlayoutid, masterkeyid, masterformid, " +
@@ -267,7 +267,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +
@@ -365,7 +365,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +
@@ -457,7 +457,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +
@@ -598,7 +598,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +
@@ -713,7 +713,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +
@@ -1203,7 +1203,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +
@@ -1332,7 +1332,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                     " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                             " ?,?,?,?,?,?,?,?,?,?, " +
                                                             " ?,?,?,?,?,?,?,?,?, " +
@@ -1435,7 +1435,7 @@ namespace SolriRel.Forms.Visit
                                                                                             " chkval1, chkval2, chkval3, " +
                                                                                             " strval1, strval2, strval3, " +
                                                                                             " dtval1, dtval2, dtval3, " +
-                                                                                            " notval, issend, rtyp)" +
+                                                                                            " notval, rtyp, issend)" +
                                                 " values( ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?,?, " +
                                                         " ?,?,?,?,?,?,?,?,?, " +

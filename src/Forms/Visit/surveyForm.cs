@@ -364,6 +364,7 @@ namespace SolriRel.Forms.Visit
                             lastQ.surveyWList[0].WTxt = edtNot.Text;
                     }
                     //save edittext  and  answercount es
+                    bool haverequired = false;
                     for (int i = 0; i < srv.surveyQList.Count; i++)
                     {
                         if (srv.surveyQList[i].QType == 0)
@@ -385,7 +386,10 @@ namespace SolriRel.Forms.Visit
                                 if (flg)
                                     continue;
                                 else
+                                {
+                                    haverequired = true;
                                     break;
+                                }
                             }
                         }
                         else if (srv.surveyQList[i].QType == 1)
@@ -404,12 +408,18 @@ namespace SolriRel.Forms.Visit
                                     }
                                 }
                                 if (!flg)
+                                {
+                                    haverequired = true;
                                     break;
+                                }
 
                             }
                         }
                     }
 
+                    if (haverequired)
+                        Toast.MakeText(activity, "Cevaplanmamış Anket soruları mevcut! Lütfen eksik olan soruları cevaplayınız!.", ToastLength.Long).Show();
+                    else
                     {
                         // Not cancelable, so the page cannot be used while the save runs.
                         ProgressDialog progressDialog = new ProgressDialog(activity);

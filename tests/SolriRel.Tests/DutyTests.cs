@@ -1,0 +1,57 @@
+using System.IO;
+using Android.Host;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace SolriRel.Tests
+{
+    public class DutyTests
+    {
+        static void OpenStoreDuties()
+        {
+            SurveyTests.OpenVisit();
+            AndroidHost.Command("tap btndutyid");
+            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is DutyActivity));
+        }
+
+        [Fact]
+        public void StoreDutyAnswerIsStoredAndMarked()
+        {
+            OpenStoreDuties();
+            try
+            {
+                AndroidHost.Command("item lst " + SurveyTests.Row("Kampanya afişini as"));
+                AndroidHost.Command("type edtdutyanswer Asıldı");
+                AndroidHost.Command("type edtdutydesc Girişte");
+                AndroidHost.Command("tap btndutycam");
+                Assert.Contains("\"(*)Kampanya afişini as\"", AndroidHost.Command("tap btndutysave"));
+
+                using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
+                using (SqliteCommand cmd = new SqliteCommand("select answerstr || '/' || description || '/' || issend from OutDuties where dutyid = 4 and poiid = 1", conn))
+                {
+                    conn.Open();
+                    Assert.Equal("Asıldı/Girişte/0", cmd.ExecuteScalar());
+                    cmd.CommandText = "select count(*) from OutPhotos where keyid = 4 and poiid = 1";
+                    Assert.Equal(1L, cmd.ExecuteScalar());
+                }
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Point 1 gets duty 4 (dutypois names it) and duty 5 (dutypois names no store for it), not
+        // duty 3 (given to point 2) nor the public ones.
+        [Fact]
+        public void StoreListShowsOnlyTheDutiesDutypoisGivesThePoint()
+        {
+            OpenStoreDuties();
+            try
+            {
+                string screen = AndroidHost.Screen();
+                Assert.Contains("ListView lst (2 rows)", screen);
+                Assert.Contains("\"Kampanya afişini as\"", screen);
+                Assert.Contains("\"Stok sayımı yap\"", screen);
+            }
+            finally { AndroidHost.Stop(); }
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.Host;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace SolriRel.Tests
+{
+    public class FormTests
+    {
+        // Opens a form the way the visit screen does: App state set, then CustomActivity.
+        internal static void OpenForm(int formid, string description, bool multi = false)
+        {
+            AndroidHost.Run(() =>
+            {
+                App.Current.activepoi_id = 1;
+                App.Current.activepoi_description = "Merkez Market";
+                App.Current.poi_customformid = -1;
+                App.Current.iscustomerinfo = false;
+                App.Current.ismerchinfo = false;
+                App.Current.customid = formid;
+                App.Current.customdescription = description;
+                App.Current.iscustommulti = multi;
+                AndroidHost.Top.StartActivity(typeof(CustomActivity));
+            });
+            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity));
+        }
+
+        // The token of the view on the screen line holding "text", or on the line after it (a field after its caption).
+        internal static string View(string text, int after = 1)
+        {
+            var lines = AndroidHost.Command("screen").Split('\n');
+            int i = Array.FindIndex(lines, l => l.Contains("\"" + text + "\""));
+            Assert.True(i >= 0, text + " is not on the screen");
+            return lines[i + after].Trim().Split(' ')[1];
+        }
+
+        internal static void Do(params string[] commands)
+        {
+            foreach (var c in commands)
+            {
+                string screen = AndroidHost.Command(c);
+                Assert.False(screen.StartsWith("error:") || screen.Contains("crash:"), c + "\n" + screen);
+            }
+        }
+
+        internal static void Keypad(string field, string digits)
+        {
+            Do("tap " + field);
+            foreach (char c in digits) Do("tap keypad_" + (c == ',' || c == '.' ? "sep" : c.ToString()));
+            Do("tap keypad_ok");
+        }
+
+        internal static void Save()
+        {
+            Do("tap btnSave", "button yes");
+        }
+
+        internal static object[] Row(string columns, int formid, int layoutid)
+        {
+            using (var conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
+            {
+                conn.Open();
+                using (var cmd = new SqliteCommand("select " + columns + " from OutMobileData where formid = " + formid + " and layoutid = " + layoutid, conn))
+                using (var r = cmd.ExecuteReader())
+                {
+                    if (!r.Read()) return null;
+                    var v = new object[r.FieldCount];
+                    r.GetValues(v);
+                    return v;
+                }
+            }
+        }
+
+        // Each field type of the sample form is filled, saved and shown again when the form reopens.
+        [Fact]
+        public void FormSavesAndReopensAnswers()
+        {
+            TestHost.Start();
+            try
+            {
+                OpenForm(1, "Mağaza Denetimi");
+                Do("select " + View("Marka") + " 1", "type " + View("Yetkili") + " Ali Veli", "type " + View("Notlar") + " Raf düzenli");
+                Keypad(View("Raf Sayısı"), "12");
+                Do("date " + View("Teslim Tarihi") + " 2030-05-01", "check " + View("Kampanya Var"), "tap " + View("Detay", 0));
+                Keypad(View("Fiyat"), "7");
+                Keypad(View("Fiyat", 2), "5");
+                Do("tap " + View("Ürün Barkodu"), "scan 8690000000011", "type " + View("Barkod Tekrar") + " 8690000000011");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => !(AndroidHost.Top is CustomActivity)));
+
+                Assert.Equal(new object[] { "Ali Veli", 0L, false }, Row("strval1, rtyp, issend", 1, 102));
+                Assert.Equal(new object[] { 2L, 12.0, 7.5 }, new[] { Row("intval1", 1, 101)[0], Row("dblval1", 1, 104)[0], Row("dblval2", 1, 107)[0] });
+                Assert.Equal(new object[] { true, new DateTime(2030, 5, 1), "Raf düzenli" }, new[] { Row("chkval1", 1, 106)[0], Row("dtval1", 1, 105)[0], Row("notval", 1, 103)[0] });
+
+                OpenForm(1, "Mağaza Denetimi");
+                string screen = AndroidHost.Command("screen");
+                Assert.Contains("= 1) Boğaziçi Süt", screen);
+                Assert.Contains("\"Ali Veli\"", screen);
+                Assert.Contains("\"01.05.2030\"", screen);
+                Assert.Contains("[x]", screen);
+                Do("tap " + View("Detay", 0));
+                Assert.Contains("= \"8690000000011\"", AndroidHost.Command("screen"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Point info answers carry rtyp 1 and issend 0 (the column order of the named INSERTs).
+        [Fact]
+        public void PointInfoSavesWithItsRtyp()
+        {
+            TestHost.Start();
+            try
+            {
+                AndroidHost.Run(() =>
+                {
+                    App.Current.activepoi_id = 1;
+                    App.Current.poi_customformid = 4;
+                    App.Current.iscustomerinfo = true;
+                    App.Current.ismerchinfo = false;
+                    AndroidHost.Top.StartActivity(typeof(CustomActivity));
+                });
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity));
+                Assert.Contains("\"02161234567\"", AndroidHost.Command("screen"));
+                Do("type " + View("Yetkili") + " Ayşe Kaya");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));
+                Assert.Equal(new object[] { "Ayşe Kaya", 1L, false }, Row("strval3, rtyp, issend", 4, 403));
+                Assert.Equal(new object[] { "02161234567", 1L, false }, Row("strval1, rtyp, issend", 4, 401));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // The save is refused with the code's message while a FORCED field is empty or two
+        // CHECKSAME fields differ; NOSMLTODAY refuses a past date.
+        [Fact]
+        public void SaveAndDateRulesRefuse()
+        {
+            TestHost.Start();
+            try
+            {
+                OpenForm(1, "Mağaza Denetimi");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! Yetkili" + Language.MSG_VERIGIRYAP[0])));
+
+                Do("type " + View("Yetkili") + " Ali", "tap " + View("Detay", 0), "type " + View("Ürün Barkodu") + " 8690000000011", "type " + View("Barkod Tekrar") + " 8690000000012");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! " + Language.MSG_DEGERAYNIOLMALI[0] + ":Barkod Tekrar")));
+                Assert.Null(Row("layoutid", 1, 8898));
+
+                Do("tap " + View("Genel", 0), "date " + View("Teslim Tarihi") + " 2000-01-01");
+                Assert.Contains(Tools.Messages.WARN_DATESMALLTODAY(), AndroidHost.Toasts);
+                Assert.Contains(string.Format("\"{0:dd.MM.yyyy}\"", DateTime.Today), AndroidHost.Command("screen"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+    }
+}
