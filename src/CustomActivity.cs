@@ -28,7 +28,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 namespace SolriRel
 {
 	[Activity(Label = @"Dalbera.Net Agent", WindowSoftInputMode = SoftInput.AdjustPan, Theme = "@style/Theme.Splash", NoHistory = false, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Keyboard, ScreenOrientation = ScreenOrientation.Portrait)]
-	public class CustomActivity : Activity
+	public class CustomActivity : Activity, Android.Locations.ILocationListener
 	{
 		/// <summary>
 		/// Only one form is built per opening: the list form when iscustommulti is set, otherwise
@@ -141,13 +141,42 @@ namespace SolriRel
 
 		protected override void OnPause()
 		{
+			if (locMgr != null)
+				locMgr.RemoveUpdates(this);
 			SessionValueMethods.SaveSessions();
 			base.OnPause();
 		}
+		/// <summary>
+		/// The GPS button and the new point's save read App.Current.lat/lng, so the form keeps them
+		/// current like the point list and the visit screen do.
+		/// </summary>
 		protected override void OnResume()
 		{
 			base.OnResume();
 			Parameters.SetTheme(this);
+			locMgr = GetSystemService(Context.LocationService) as Android.Locations.LocationManager;
+			if (locMgr != null)
+			{
+				Android.Locations.Location last = locMgr.GetLastKnownLocation(Android.Locations.LocationManager.GpsProvider);
+				if (last != null)
+					OnLocationChanged(last);
+				locMgr.RequestLocationUpdates(Android.Locations.LocationManager.GpsProvider, 2000, 0, this);
+			}
+		}
+		Android.Locations.LocationManager locMgr;
+		public void OnLocationChanged(Android.Locations.Location location)
+		{
+			App.Current.lat = location.Latitude;
+			App.Current.lng = location.Longitude;
+		}
+		public void OnProviderDisabled(string provider)
+		{
+		}
+		public void OnProviderEnabled(string provider)
+		{
+		}
+		public void OnStatusChanged(string provider, [GeneratedEnum] Android.Locations.Availability status, Bundle extras)
+		{
 		}
 		protected override void OnRestart()
 		{

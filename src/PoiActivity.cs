@@ -31,13 +31,6 @@ namespace SolriRel
 			frm.OpenPage();
 		}
 
-		/// <summary>
-		/// The list is left with its exit button (btn00).
-		/// </summary>
-		public override void OnBackPressed()
-		{
-		}
-
 		protected override void OnDestroy()
 		{
 			if (frm != null)

@@ -1220,6 +1220,7 @@ namespace SolriRel.Forms
                                         query.Close();
                                     }
                                     ((Button)sender1).SetBackgroundResource(Resource.Drawable.btnconfirm);
+                                    isgpsexists = true;
                                     activity.RunOnUiThread(() =>
                                     {
                                         activity.OnContentChanged();

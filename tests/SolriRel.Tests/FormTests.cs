@@ -25,13 +25,15 @@ namespace SolriRel.Tests
                 AndroidHost.Top.StartActivity(typeof(CustomActivity));
             });
             Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity));
+            AndroidHost.Command("screen");
         }
 
-        // The token of the view on the screen line holding "text", or on the line after it (a field after its caption).
+        // The token of the view "after" lines below the first screen line holding "text" (a field
+        // after its caption, a cell after its row's first cell), in the open dialog if there is one.
         internal static string View(string text, int after = 1)
         {
             var lines = AndroidHost.Command("screen").Split('\n');
-            int i = Array.FindIndex(lines, l => l.Contains("\"" + text + "\""));
+            int i = Array.FindIndex(lines, Math.Max(0, Array.FindLastIndex(lines, l => l.StartsWith("-- dialog"))), l => l.Contains("\"" + text + "\""));
             Assert.True(i >= 0, text + " is not on the screen");
             return lines[i + after].Trim().Split(' ')[1];
         }
@@ -144,12 +146,14 @@ namespace SolriRel.Tests
                 Save();
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! Yetkili" + Language.MSG_VERIGIRYAP[0])));
 
-                Do("type " + View("Yetkili") + " Ali", "tap " + View("Detay", 0), "type " + View("Ürün Barkodu") + " 8690000000011", "type " + View("Barkod Tekrar") + " 8690000000012");
+                Do("type " + View("Yetkili") + " Ali", "tap " + View("Detay", 0));
+                Do("type " + View("Ürün Barkodu") + " 8690000000011", "type " + View("Barkod Tekrar") + " 8690000000012");
                 Save();
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! " + Language.MSG_DEGERAYNIOLMALI[0] + ":Barkod Tekrar")));
                 Assert.Null(Row("layoutid", 1, 8898));
 
-                Do("tap " + View("Genel", 0), "date " + View("Teslim Tarihi") + " 2000-01-01");
+                Do("tap " + View("Genel", 0));
+                Do("date " + View("Teslim Tarihi") + " 2000-01-01");
                 Assert.Contains(Tools.Messages.WARN_DATESMALLTODAY(), AndroidHost.Toasts);
                 Assert.Contains(string.Format("\"{0:dd.MM.yyyy}\"", DateTime.Today), AndroidHost.Command("screen"));
             }

@@ -1,30 +1,180 @@
 using System;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Android.Host;
+using SolriRel.Tools;
+using SolriRel.Tools.DataControls;
 using Xunit;
 
 namespace SolriRel.Tests
 {
     public class VisitTests
     {
-        [Theory]
-        [InlineData("tap btnconfirmid|tap btnendvisitid|button yes|screen")]
-        [InlineData("item listView1 0|screen")]
-        [InlineData("item listView1 3|screen")]
-        [InlineData("tap btndutyid|screen")]
-        [InlineData("tap btnsyncid|button yes|screen")]
-        public void Explore(string cmds)
+        static void Edit(string personal, string file, Action<DataTable> edit)
         {
-            TestHost.Start();
+            string path = Path.Combine(personal, file);
+            using (DataSet ds = new DataSet())
+            {
+                ds.ReadXml(path);
+                edit(ds.Tables[0]);
+                ds.WriteXml(path, XmlWriteMode.WriteSchema);
+            }
+        }
+
+        static object Sql(string sql)
+        {
+            using (TConnection conn = new TConnection())
+            using (TQuery q = new TQuery(conn))
+            {
+                if (!sql.StartsWith("select")) return q.Execute(sql);
+                q.Open(sql);
+                return q.NextRecord() ? q.sqlReader[0] : null;
+            }
+        }
+
+        // An unsent answer of the form at point 1.
+        static void AddFormData(int formid)
+        {
+            Sql("insert into OutMobileData(uniqueid,poiid,keyid,formid,layoutid,masterlayoutid,masterkeyid,masterformid,issend) values('u1',1,1," + formid + ",1,-1,-1,-1,0)");
+        }
+
+        // Starts a visit at point 1 from the point list, as the person does; atStart runs once the database exists.
+        static string StartVisit(Action<string> prepare, Action atStart = null)
+        {
+            TestHost.Start(prepare);
+            atStart?.Invoke();
+            foreach (var c in new[] { "tap btnpoilist", "item lstpoi 0", "dialog 0", "tap btncommitvisit" })
+                AndroidHost.Command(c);
+            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is VisitActivity));
+            return AndroidHost.Screen();
+        }
+
+        [Fact]
+        public void VisitListsFormsAndSurveyAndEndingClosesIt()
+        {
+            HttpListener server = null;
+            // Without the after-visit form (6) ending the visit closes it at once; the sync goes to
+            // the stand-in server, which serves a copy of the data.
+            string screen = StartVisit(p =>
+            {
+                Edit(p, "mobileforms.xml", t => { foreach (DataRow r in t.Select("id = 6")) r.Delete(); });
+                string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "solrirel-visit-" + Guid.NewGuid().ToString("N"))).FullName;
+                foreach (string f in Directory.GetFiles(p, "*.xml"))
+                    File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
+                TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+                l.Start();
+                int port = ((IPEndPoint)l.LocalEndpoint).Port;
+                l.Stop();
+                server = SolriRel.Server.Program.Start(port, folder);
+                File.WriteAllText(Path.Combine(p, "settings.xml"), "<NewDataSet><settings><url>127.0.0.1:" + port + "</url></settings></NewDataSet>");
+            }, () => AddFormData(2));
             try
             {
-                foreach (var c in ("gps 41.0 29.0|tap btnpoilist|item lstpoi 0|dialog 0|tap btncommitvisit|" + cmds).Split('|'))
+                foreach (string s in new[] { "Mağaza Denetimi", "Raf Sayımı", "Rakip Aktivite", "Mağaza Anketi\"\\s+TextView txtvisitmark \"Anket" })
+                    Assert.Matches(s, screen);
+                // Survey 2 is for point 2 only; only form 2 has unsent data here.
+                Assert.DoesNotContain("Rakip Anketi", screen);
+                Assert.Single(Regex.Matches(screen, "✔"));
+                Assert.Matches("Raf Sayımı\"\\s+TextView txtvisitmark \"✔", screen);
+
+                // No fix yet: nothing is stored, and the fix is announced when it arrives.
+                AndroidHost.Command("tap btnconfirmid");
+                Assert.Null(Sql("select poiid from OutPoiGPS"));
+                AndroidHost.Command("gps 41.5 29.5");
+                Assert.Contains(Language.GET_MSG_KONUMGELDI(), AndroidHost.Toasts);
+                AndroidHost.Command("tap btnconfirmid");
+                Assert.Equal(41.5, Convert.ToDouble(Sql("select gpslat from OutPoiGPS where poiid = 1")));
+                // A stored position is not replaced from the visit screen.
+                AndroidHost.Command("gps 42.5 29.5");
+                AndroidHost.Command("tap btnconfirmid");
+                Assert.Equal(41.5, Convert.ToDouble(Sql("select gpslat from OutPoiGPS where poiid = 1")));
+
+                AndroidHost.Command("tap btnendvisitid");
+                AndroidHost.Command("button yes");
+                // The visit is closed with the last fix, then the sync sends it and returns to the point list.
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));
+                Assert.Equal(42.5, Convert.ToDouble(Sql("select egpslat from OutVisit where poiid = 1 and isvisitcomplete = 1")));
+                Assert.True(Convert.ToBoolean(Sql("select issend from OutVisit where poiid = 1 and isvisitcomplete = 1")));
+            }
+            finally { AndroidHost.Stop(); server?.Stop(); }
+        }
+
+        // FRMORD: a form opens only after the one above has data; FRMCHK_<id>: only when its query counts rows.
+        [Fact]
+        public void FormGates()
+        {
+            StartVisit(p => Edit(p, "parameters.xml", t =>
+            {
+                foreach (string prm in new[] { "FRMORD", "FRMCHK_0000003_select count(*) as LN from OutDuties_Önce görevleri cevaplayınız!" })
                 {
-                    string s = AndroidHost.Command(c);
-                    if (!c.StartsWith("gps") && !c.StartsWith("tap btnpoi") && !c.StartsWith("item lstpoi") && !c.StartsWith("dialog")) Console.WriteLine("> " + c + "\n" + s);
+                    DataRow r = t.NewRow(); r["param"] = prm; t.Rows.Add(r);
                 }
-                AndroidHost.WaitFor(() => false, 3000);
-                Console.WriteLine("> later\n" + AndroidHost.Screen());
-                Console.WriteLine(string.Join("|", AndroidHost.Crashes));
+            }));
+            try
+            {
+                AndroidHost.Command("gps 41.5 29.5");
+                AndroidHost.Command("item listView1 2");
+                Assert.Contains("Raf Sayımı FORMUNA GİRİŞ YAPMALISINIZ!", AndroidHost.Toasts);
+                AddFormData(2);
+                AndroidHost.Command("item listView1 2");
+                Assert.Contains("Önce görevleri cevaplayınız!", AndroidHost.Toasts);
+                Assert.True(AndroidHost.Top is VisitActivity);
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // A child after-visit form opens by itself on the first visit only.
+        [Fact]
+        public void FirstVisitFormOpensOnce()
+        {
+            TestHost.Start(p => Edit(p, "mobileforms.xml", t => t.Select("id = 7")[0]["isaftervisit"] = true));
+            try
+            {
+                foreach (var c in new[] { "tap btnpoilist", "item lstpoi 0", "dialog 0", "tap btncommitvisit" })
+                    AndroidHost.Command(c);
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity && App.Current.customid == 7));
+                AndroidHost.Run(() => AndroidHost.Top.StartActivity(typeof(VisitActivity)));
+                Assert.False(AndroidHost.WaitFor(() => !(AndroidHost.Top is VisitActivity), 2000));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Ending the visit is refused while a mandatory part is missing, and allowed once it is done.
+        [Theory]
+        [InlineData("duty")]
+        [InlineData("form")]
+        [InlineData("gps")]
+        public void EndOfVisitRefusals(string missing)
+        {
+            StartVisit(p =>
+            {
+                if (missing == "duty")  // mandatory store duty 3 also at point 1
+                    Edit(p, "dutypois.xml", t => { DataRow r = t.NewRow(); r["dutyid"] = 3; r["poiid"] = 1; t.Rows.Add(r); });
+                if (missing == "form")
+                    Edit(p, "mobileforms.xml", t => t.Select("id = 1")[0]["ismandatory"] = true);
+                if (missing == "gps")
+                    Edit(p, "parameters.xml", t => { DataRow r = t.NewRow(); r["param"] = "GPSONEXIT"; t.Rows.Add(r); });
+            });
+            try
+            {
+                AndroidHost.Command("gps 41.5 29.5");
+                AndroidHost.Command("tap btnendvisitid");
+                Assert.Null(AndroidHost.Dialog);
+                Assert.Contains(missing == "duty" ? Messages.WARN_MANDATORYDUTYEXISTS()
+                    : missing == "form" ? Messages.WARN_MANDATORYFORMEXISTS + "Mağaza Denetimi" : Messages.WARN_GPSONEXIT, AndroidHost.Toasts);
+
+                if (missing == "form")
+                    AddFormData(1);
+                if (missing == "gps")
+                    AndroidHost.Command("tap btnconfirmid");
+                if (missing != "duty")
+                {
+                    AndroidHost.Command("tap btnendvisitid");
+                    Assert.NotNull(AndroidHost.Dialog);
+                }
             }
             finally { AndroidHost.Stop(); }
         }

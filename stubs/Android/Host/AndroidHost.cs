@@ -203,7 +203,7 @@ namespace Android.Host
             var px = new int[64 * 48];
             for (int i = 0; i < px.Length; i++) px[i] = -1;
             using (var f = new FileStream(path, FileMode.Create)) new Bitmap(64, 48, px).Compress(Bitmap.CompressFormat.Png, 100, f);
-            lock (gate) events.Add(requestCode == 200 || data == null ? "camera: photo saved to " + path : "picker: picked " + path);
+            lock (gate) events.Add(data == null ? "camera: photo saved to " + path : "picker: picked " + path);
             caller.CallRestart();
             caller.CallStart();
             caller.CallResult(requestCode, Activity.Result.Ok, data);

@@ -188,7 +188,12 @@ namespace Android.Host
 
         static string Name(View v) { return (v.Id != -1 ? AppResources.IdName(v.Id) : null) ?? "#" + v.handle; }
 
-        public static string Screen() { return Run(() => Render()); }
+        // Laying out the screen runs the app's GetView: what it throws is a crash too.
+        public static string Screen()
+        {
+            try { return Run(() => Render()); }
+            catch (Exception e) { Crash(e); return Run(() => Render()); }
+        }
 
         static string Render()
         {

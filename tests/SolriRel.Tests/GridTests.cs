@@ -1,0 +1,104 @@
+using System;
+using System.Linq;
+using Android.Host;
+using Xunit;
+using static SolriRel.Tests.FormTests;
+
+namespace SolriRel.Tests
+{
+    public class GridTests
+    {
+        static void AddEntry(string product)
+        {
+            Do("tap poilist_btn_add");
+            Do("type " + View("Ürün") + " " + product);
+            Save();
+            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Command("screen").Contains("customplist")));
+        }
+
+        // A multi-entry form lists one row per saved entry; an entry can be deleted from its menu.
+        [Fact]
+        public void MultiEntryFormAddsListsAndDeletes()
+        {
+            TestHost.Start();
+            try
+            {
+                OpenForm(3, "Rakip Aktivite", true);
+                AddEntry("Süt");
+                AddEntry("Ekmek");
+                string screen = AndroidHost.Command("screen");
+                Assert.Contains("customplist (2 rows)", screen);
+                Assert.Contains("Süt/Anadolu Gıda/ (Gönderilmedi)", screen);
+                Assert.Contains("Ekmek/Anadolu Gıda/ (Gönderilmedi)", screen);
+
+                // The entries come in the database's order: the one not in row 0 stays.
+                string kept = screen.Contains("\"1. Süt/") ? "Ekmek" : "Süt";
+                Do("item customplist 0", "dialog 1");
+                screen = AndroidHost.Command("screen");
+                Assert.Contains("customplist (1 rows)", screen);
+                Assert.Contains("1. " + kept + "/", screen);
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Grid rows edited in place (a number through the keypad, a check box, a text, a sub-form)
+        // are saved and come back when the form reopens.
+        [Fact]
+        public void GridRowsSaveAndReopen()
+        {
+            TestHost.Start();
+            try
+            {
+                OpenForm(2, "Raf Sayımı");
+                Keypad(View("Süt 1L", 3), "5");
+                Assert.Contains(string.Format("{0:#,##0.00}TL", 122.5), AndroidHost.Command("screen"));
+                Do("check " + View("Süt 1L", 5), "type " + View("Ekmek", 7) + " taze", "tap " + View("Yoğurt 500g", 9));
+                Do("type " + View("Açıklama") + " alt form");
+                Do("tap btnSave");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => !(AndroidHost.Top is CustomActivity)));
+                Assert.Equal(new object[] { 5.0, true }, Row("dblval1, chkval1", 2, 201));
+                Assert.Equal(new object[] { "alt form", 3L, 201L }, Row("strval1, masterkeyid, masterlayoutid", 7, 703));
+
+                OpenForm(2, "Raf Sayımı");
+                string screen = AndroidHost.Command("screen");
+                Assert.Contains("= \"5\"", screen);
+                Assert.Contains("[x]", screen);
+                Assert.Contains("= \"taze\"", screen);
+                Do("tap " + View("Yoğurt 500g", 9));
+                Assert.Contains("= \"alt form\"", AndroidHost.Command("screen"));
+                // Cancelling the sub-form raises CancelEvent and DismissEvent: it closes once, no crash.
+                Do("tap btnBack");
+                Assert.Null(AndroidHost.Dialog);
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // A mandatory row left unedited refuses the save; the filter and a scanned barcode narrow
+        // the rows.
+        [Fact]
+        public void GridRulesFilterAndBarcode()
+        {
+            TestHost.Start();
+            try
+            {
+                OpenForm(2, "Raf Sayımı");
+                Do("type " + View("Ekmek", 7) + " taze");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! " + Language.MSG_ZORALANDEGER[0])));
+
+                Do("tap " + View("Filtre", 0));
+                Do("type " + View("Ürün", 1) + " Ekm", "tap btnOk");
+                string screen = AndroidHost.Command("screen");
+                Assert.Contains("(1 rows)", screen);
+                Assert.Contains("\"Ekmek\"", screen);
+
+                Do("tap " + View("Barkod", 0), "scan 8690000000035");
+                screen = AndroidHost.Command("screen");
+                Assert.Contains("(1 rows)", screen);
+                Assert.Contains("\"Yoğurt 500g\"", screen);
+            }
+            finally { AndroidHost.Stop(); }
+        }
+    }
+}
