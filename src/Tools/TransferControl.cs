@@ -93,11 +93,6 @@ namespace SolriRel.Tools
             }
         }
 
-        static void ShowProgress(ProgressDialog dlg, string message)
-        {
-            dlg.SetMessage(message);
-        }
-
         /// <summary>
         /// Uploads each Out* table's rows as DataSet XML. The server answers with the number of rows
         /// it stored; only then are the rows marked sent (or deleted).
@@ -109,12 +104,12 @@ namespace SolriRel.Tools
             {
                 foreach (string tbl in issendtables)
                 {
-                    ShowProgress(dlg, tbl + " gönderiliyor...");
+                    dlg.SetMessage(tbl + " gönderiliyor...");
                     SendTable(q, tbl, "select rowid as rid, * from " + tbl + " where issend = 0", "update " + tbl + " set issend = 1 where rowid = ?");
                 }
                 foreach (string tbl in outboxtables)
                 {
-                    ShowProgress(dlg, tbl + " gönderiliyor...");
+                    dlg.SetMessage(tbl + " gönderiliyor...");
                     SendTable(q, tbl, "select rowid as rid, * from " + tbl, "delete from " + tbl + " where rowid = ?");
                 }
             }
@@ -197,7 +192,7 @@ namespace SolriRel.Tools
         /// </summary>
         static void GetData(ProgressDialog dlg, bool isgetdef, bool isgetlastdata)
         {
-            ShowProgress(dlg, "Dosya listesi alınıyor...");
+            dlg.SetMessage("Dosya listesi alınıyor...");
             DataSet files = new DataSet();
             files.ReadXml(new StringReader(Request("filelist.aspx", null)));
             if (files.Tables.Count == 0)
@@ -208,7 +203,7 @@ namespace SolriRel.Tools
                 if ((isdef == true && isgetdef == true) || (isdef == false && isgetlastdata == true))
                 {
                     string filenm = Convert.ToString(row["filenm"]);
-                    ShowProgress(dlg, filenm + " alınıyor...");
+                    dlg.SetMessage(filenm + " alınıyor...");
                     File.WriteAllBytes(Path.Combine(personal, filenm), Download(filenm));
                 }
             }
