@@ -10,13 +10,14 @@ using System.Data;
 using SolriRel.Tools;
 using SolriRel.Tools.DataControls;
 using SolriRel.Adapters.Custom;
+using Mono.Data.Sqlite;
 
 
 namespace SolriRel.Forms
 {
     /// <summary>
-    /// Lists duties from duties.xml, either the public ones or those for the current store. Store
-    /// duties already answered in OutDuties get "(*)" in front.
+    /// Lists duties from duties.xml, either the public ones or those for the current store. Duties
+    /// already answered in OutDuties get "(*)" in front.
     /// </summary>
     public class dutylistForm : IDisposable
     {
@@ -95,13 +96,24 @@ namespace SolriRel.Forms
                                 throw new Exception(Messages.WARN_FILENOTFOUND());
                             if (dschk.Tables.Count == 0)
                                 throw new Exception(Messages.WARN_FILENOTFOUND());
-                            // Public mode: only rows with ispublic true, with no answered marker.
+                            // Public mode: only rows with ispublic true, answered at any point.
                             if (_ispublic)
                             {
+                                conn.Conn_Ac();
                                 for (int i = 0; i < dschk.Tables[0].Rows.Count; i++)
                                 {
                                     if (Convert.ToBoolean(dschk.Tables[0].Rows[i]["ispublic"]))
-                                        data.Add(new LookupData(Convert.ToInt32(dschk.Tables[0].Rows[i]["id"]), Convert.ToString(dschk.Tables[0].Rows[i]["description"])));
+                                    {
+                                        string fillstr = "";
+                                        using (SqliteCommand cmd = conn.sqlConn.CreateCommand())
+                                        {
+                                            cmd.CommandText = "select dutyid from OutDuties where dutyid = ?";
+                                            cmd.Parameters.Add("@dutyid", DbType.Int32).Value = Convert.ToInt32(dschk.Tables[0].Rows[i]["id"]);
+                                            if (cmd.ExecuteScalar() != null)
+                                                fillstr = "(*)";
+                                        }
+                                        data.Add(new LookupData(Convert.ToInt32(dschk.Tables[0].Rows[i]["id"]), fillstr + Convert.ToString(dschk.Tables[0].Rows[i]["description"])));
+                                    }
                                 }
                             }
                             else

@@ -38,6 +38,22 @@ namespace SolriRel.Tests
             finally { AndroidHost.Stop(); }
         }
 
+        // The main screen's public duties: an answer is stored and marks the duty.
+        [Fact]
+        public void PublicDutyAnswerIsStoredAndMarked()
+        {
+            TestHost.Start();
+            try
+            {
+                AndroidHost.Command("tap btnpublicduty");
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is DutyActivity));
+                AndroidHost.Command("item lst 0");
+                AndroidHost.Command("type edtdutyanswer Katıldım");
+                Assert.Contains("\"(*)Bölge toplantısına katıl\"", AndroidHost.Command("tap btndutysave"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
         // Point 1 gets duty 4 (dutypois names it) and duty 5 (dutypois names no store for it), not
         // duty 3 (given to point 2) nor the public ones.
         [Fact]
