@@ -1,6 +1,4 @@
-using System.IO;
 using Android.Host;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace SolriRel.Tests
@@ -26,14 +24,8 @@ namespace SolriRel.Tests
                 AndroidHost.Command("tap btndutycam");
                 Assert.Contains("\"(*)Kampanya afişini as\"", AndroidHost.Command("tap btndutysave"));
 
-                using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
-                using (SqliteCommand cmd = new SqliteCommand("select answerstr || '/' || description || '/' || issend from OutDuties where dutyid = 4 and poiid = 1", conn))
-                {
-                    conn.Open();
-                    Assert.Equal("Asıldı/Girişte/0", cmd.ExecuteScalar());
-                    cmd.CommandText = "select count(*) from OutPhotos where keyid = 4 and poiid = 1";
-                    Assert.Equal(1L, cmd.ExecuteScalar());
-                }
+                Assert.Equal("Asıldı/Girişte/0", TestHost.Scalar("select answerstr || '/' || description || '/' || issend from OutDuties where dutyid = 4 and poiid = 1"));
+                Assert.Equal(1L, TestHost.Scalar("select count(*) from OutPhotos where keyid = 4 and poiid = 1"));
             }
             finally { AndroidHost.Stop(); }
         }

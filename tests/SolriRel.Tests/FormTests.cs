@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Android.Host;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace SolriRel.Tests
@@ -12,7 +10,7 @@ namespace SolriRel.Tests
         // Opens a form the way the visit screen does: App state set, then CustomActivity.
         internal static void OpenForm(int formid, string description, bool multi = false)
         {
-            AndroidHost.Run(() =>
+            TestHost.Open<CustomActivity>(() =>
             {
                 App.Current.activepoi_id = 1;
                 App.Current.activepoi_description = "Merkez Market";
@@ -22,9 +20,7 @@ namespace SolriRel.Tests
                 App.Current.customid = formid;
                 App.Current.customdescription = description;
                 App.Current.iscustommulti = multi;
-                AndroidHost.Top.StartActivity(typeof(CustomActivity));
             });
-            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity));
             AndroidHost.Command("screen");
         }
 
@@ -61,18 +57,7 @@ namespace SolriRel.Tests
 
         internal static object[] Row(string columns, int formid, int layoutid)
         {
-            using (var conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
-            {
-                conn.Open();
-                using (var cmd = new SqliteCommand("select " + columns + " from OutMobileData where formid = " + formid + " and layoutid = " + layoutid, conn))
-                using (var r = cmd.ExecuteReader())
-                {
-                    if (!r.Read()) return null;
-                    var v = new object[r.FieldCount];
-                    r.GetValues(v);
-                    return v;
-                }
-            }
+            return TestHost.Row("select " + columns + " from OutMobileData where formid = " + formid + " and layoutid = " + layoutid);
         }
 
         // Each field type of the sample form is filled, saved and shown again when the form reopens.
@@ -115,15 +100,13 @@ namespace SolriRel.Tests
             TestHost.Start();
             try
             {
-                AndroidHost.Run(() =>
+                TestHost.Open<CustomActivity>(() =>
                 {
                     App.Current.activepoi_id = 1;
                     App.Current.poi_customformid = 4;
                     App.Current.iscustomerinfo = true;
                     App.Current.ismerchinfo = false;
-                    AndroidHost.Top.StartActivity(typeof(CustomActivity));
                 });
-                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity));
                 Assert.Contains("\"02161234567\"", AndroidHost.Command("screen"));
                 Do("type " + View("Yetkili") + " Ayşe Kaya");
                 Save();

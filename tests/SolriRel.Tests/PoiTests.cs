@@ -1,23 +1,12 @@
 using System;
 using System.IO;
 using Android.Host;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace SolriRel.Tests
 {
     public class PoiTests
     {
-        static object Scalar(string sql)
-        {
-            using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
-            {
-                conn.Open();
-                using (SqliteCommand cmd = new SqliteCommand(sql, conn))
-                    return cmd.ExecuteScalar();
-            }
-        }
-
         // From the main screen: the list on Wednesday (route day 3), the second point, visit.
         [Fact]
         public void VisitStartsFromTheDayList()
@@ -39,7 +28,7 @@ namespace SolriRel.Tests
 
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is VisitActivity));
                 Assert.Equal(2, App.Current.activepoi_id);
-                Assert.True(AndroidHost.WaitFor(() => Convert.ToInt32(Scalar("select count(*) from OutVisit where poiid = 2 and isvisitcomplete = 0 and sgpslat = 41")) == 1));
+                Assert.True(AndroidHost.WaitFor(() => Convert.ToInt32(TestHost.Scalar("select count(*) from OutVisit where poiid = 2 and isvisitcomplete = 0 and sgpslat = 41")) == 1));
             }
             finally { AndroidHost.Stop(); }
         }
@@ -53,7 +42,7 @@ namespace SolriRel.Tests
                 "<NewDataSet><parameters><param>GPSAR_100</param></parameters></NewDataSet>"));
             try
             {
-                Scalar("insert into OutPoiGPS (poiid, gpslat, gpslong, issend) values (1, 41.0, 29.0, 0)");
+                TestHost.Scalar("insert into OutPoiGPS (poiid, gpslat, gpslong, issend) values (1, 41.0, 29.0, 0)");
                 AndroidHost.SetLocation(41.0012, 29.0);
                 AndroidHost.Command("tap btnpoilist");
                 AndroidHost.Command("item lstpoi 0");
@@ -88,8 +77,8 @@ namespace SolriRel.Tests
                 string screen = AndroidHost.Command("tap notvisit_btn_save");
 
                 Assert.Contains("lstpoi", screen);
-                Assert.Equal(2, Convert.ToInt32(Scalar("select notvisitreasonid from OutNotVisitReason where poiid = 1")));
-                Assert.Equal("Yetkili izinde", Scalar("select description from OutNotVisitReason where poiid = 1"));
+                Assert.Equal(2, Convert.ToInt32(TestHost.Scalar("select notvisitreasonid from OutNotVisitReason where poiid = 1")));
+                Assert.Equal("Yetkili izinde", TestHost.Scalar("select description from OutNotVisitReason where poiid = 1"));
             }
             finally { AndroidHost.Stop(); }
         }

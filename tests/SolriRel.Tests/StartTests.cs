@@ -1,6 +1,5 @@
 using System.IO;
 using Android.Host;
-using Mono.Data.Sqlite;
 using SolriRel.Tools;
 using Xunit;
 
@@ -20,12 +19,7 @@ namespace SolriRel.Tests
                 Assert.Contains("Genel Görevler", screen);
                 Assert.Contains("Veri Eşitleme", screen);
 
-                using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
-                {
-                    conn.Open();
-                    using (SqliteCommand cmd = new SqliteCommand("select VER from TBLDBVER", conn))
-                        Assert.Equal(8L, (long)cmd.ExecuteScalar());
-                }
+                Assert.Equal(8L, (long)TestHost.Scalar("select VER from TBLDBVER"));
 
                 AndroidHost.Command("tap btnpoilist");
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));

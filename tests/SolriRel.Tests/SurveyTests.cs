@@ -1,7 +1,5 @@
-using System.IO;
 using System.Text.RegularExpressions;
 using Android.Host;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace SolriRel.Tests
@@ -13,14 +11,12 @@ namespace SolriRel.Tests
         {
             TestHost.Start();
             AndroidHost.SetLocation(41.0, 29.0);
-            AndroidHost.Run(() =>
+            TestHost.Open<VisitActivity>(() =>
             {
                 App.Current.activepoi_id = 1;
                 App.Current.activepoi_description = "Merkez Market";
                 App.Current.isvisitwithsaveoption = true;
-                AndroidHost.Top.StartActivity(typeof(VisitActivity));
             });
-            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is VisitActivity));
         }
 
         // The index of the list row showing text, as "screen" numbers the rows.
@@ -51,16 +47,6 @@ namespace SolriRel.Tests
             Assert.Contains("\"Ürünlerimiz rafta var mı?\"", AndroidHost.Screen());
         }
 
-        static long Count(string sql)
-        {
-            using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
-            using (SqliteCommand cmd = new SqliteCommand(sql, conn))
-            {
-                conn.Open();
-                return (long)cmd.ExecuteScalar();
-            }
-        }
-
         [Fact]
         public void SurveyAnsweredInTheVisitIsSavedToOutSurvey()
         {
@@ -79,10 +65,10 @@ namespace SolriRel.Tests
                 AndroidHost.Command("tap btnOk");
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Screen().Contains("listView1")));
 
-                Assert.Equal(4, Count("select count(*) from OutSurvey where surveyid = 1 and poiid = 1 and issend = 0"));
-                Assert.Equal(1, Count("select count(*) from OutSurvey where surveyqwid = 201 and wamount = 5"));
-                Assert.Equal(1, Count("select count(*) from OutSurvey where surveyqwid = 401 and wtxt = 'Raflar temiz'"));
-                Assert.Equal(1, Count("select count(*) from OutPhotos where keyid = 3 and formid = 1"));
+                Assert.Equal(4, (long)TestHost.Scalar("select count(*) from OutSurvey where surveyid = 1 and poiid = 1 and issend = 0"));
+                Assert.Equal(1, (long)TestHost.Scalar("select count(*) from OutSurvey where surveyqwid = 201 and wamount = 5"));
+                Assert.Equal(1, (long)TestHost.Scalar("select count(*) from OutSurvey where surveyqwid = 401 and wtxt = 'Raflar temiz'"));
+                Assert.Equal(1, (long)TestHost.Scalar("select count(*) from OutPhotos where keyid = 3 and formid = 1"));
 
                 // Opened again, the saved answers come back.
                 AndroidHost.Command("item listView1 " + Row("Mağaza Anketi"));
@@ -100,7 +86,7 @@ namespace SolriRel.Tests
                 Assert.Contains("toast: Seçim yapmalısınız!", AndroidHost.Command("tap btnProceed"));
                 Assert.Contains("\"Ürünlerimiz rafta var mı?\"", AndroidHost.Screen());
                 Assert.Contains("toast: Cevaplanmamış Anket soruları mevcut!", AndroidHost.Command("tap btnOk"));
-                Assert.Equal(0, Count("select count(*) from OutSurvey"));
+                Assert.Equal(0, (long)TestHost.Scalar("select count(*) from OutSurvey"));
             }
             finally { AndroidHost.Stop(); }
         }
@@ -113,13 +99,11 @@ namespace SolriRel.Tests
             TestHost.Start();
             try
             {
-                AndroidHost.Run(() =>
+                TestHost.Open<SurveyActivity>(() =>
                 {
                     App.Current.activepoi_id = 1;
                     App.Current.customid = 1;
-                    AndroidHost.Top.StartActivity(typeof(SurveyActivity));
                 });
-                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is SurveyActivity));
                 AndroidHost.Command("check " + Answer("Evet"));
                 AndroidHost.Command("check " + Answer("Hayır"));
                 string screen = AndroidHost.Command("tap btnnext");

@@ -3,10 +3,8 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using Android.Content;
 using Android.Host;
-using Mono.Data.Sqlite;
 using SolriRel.Tools;
 using Xunit;
 
@@ -16,44 +14,9 @@ namespace SolriRel.Tests
     {
         const string Done = "Veri aktarımı tamamlandı.";
 
-        static int FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        static void WriteSettings(string personal, int port)
-        {
-            File.WriteAllText(Path.Combine(personal, "settings.xml"),
-                "<NewDataSet><settings><url>127.0.0.1:" + port + "</url></settings></NewDataSet>");
-        }
-
-        // The sample data moves to the server's folder, so it can only come back through the sync.
-        static string MoveDataToServer(string personal)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "solrirel-server-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            foreach (string f in Directory.GetFiles(personal, "*.xml"))
-                File.Move(f, Path.Combine(folder, Path.GetFileName(f)));
-            return folder;
-        }
-
-        static object Sql(string sql)
-        {
-            using (SqliteConnection conn = new SqliteConnection("Data Source=" + Path.Combine(TestHost.Personal, "agent.db3")))
-            {
-                conn.Open();
-                using (SqliteCommand cmd = new SqliteCommand(sql, conn))
-                    return cmd.ExecuteScalar();
-            }
-        }
-
         static void AddUnsentVisit()
         {
-            Sql("insert into OutVisit(wdate, poiid, iday, isvisitcomplete, issend) values('20240105', 1, 5, 1, 0)");
+            TestHost.Scalar("insert into OutVisit(wdate, poiid, iday, isvisitcomplete, issend) values('20240105', 1, 5, 1, 0)");
         }
 
         static int Count(string text)
@@ -64,15 +27,9 @@ namespace SolriRel.Tests
         [Fact]
         public void SyncFromMainScreenDownloadsFilesAndSendsUnsentRowsOnce()
         {
-            int port = FreePort();
             string folder = null;
             HttpListener server = null;
-            TestHost.Start(p =>
-            {
-                folder = MoveDataToServer(p);
-                server = SolriRel.Server.Program.Start(port, folder);
-                WriteSettings(p, port);
-            });
+            TestHost.Start(p => server = TestHost.Serve(p, true, out folder));
             try
             {
                 AddUnsentVisit();
@@ -81,7 +38,7 @@ namespace SolriRel.Tests
 
                 foreach (string f in Directory.GetFiles(folder, "*.xml"))
                     Assert.True(File.Exists(Path.Combine(TestHost.Personal, Path.GetFileName(f))), f);
-                Assert.Equal(1, Convert.ToInt32(Sql("select issend from OutVisit")));
+                Assert.Equal(1, Convert.ToInt32(TestHost.Scalar("select issend from OutVisit")));
                 DataSet sent = new DataSet();
                 sent.ReadXml(Path.Combine(folder, "upload", "OutVisit.xml"));
                 Assert.Equal(1, Convert.ToInt32(sent.Tables[0].Rows.Cast<DataRow>().Single()["poiid"]));
@@ -103,13 +60,13 @@ namespace SolriRel.Tests
         [Fact]
         public void FailedSyncKeepsRowsUnsentAndSaysWhy()
         {
-            TestHost.Start(p => WriteSettings(p, FreePort()));
+            TestHost.Start(p => TestHost.WriteSettings(p, TestHost.FreePort()));
             try
             {
                 AddUnsentVisit();
                 AndroidHost.Command("tap btnsync");
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Any(t => t.StartsWith("HATA!! Veri aktarımı yapılamadı")) && AndroidHost.Top is MainActivity));
-                Assert.Equal(0, Convert.ToInt32(Sql("select issend from OutVisit")));
+                Assert.Equal(0, Convert.ToInt32(TestHost.Scalar("select issend from OutVisit")));
             }
             finally { AndroidHost.Stop(); }
         }
@@ -119,13 +76,8 @@ namespace SolriRel.Tests
         [Fact]
         public void VisitEndSyncGoesToPointList()
         {
-            int port = FreePort();
             HttpListener server = null;
-            TestHost.Start(p =>
-            {
-                server = SolriRel.Server.Program.Start(port, MoveDataToServer(p));
-                WriteSettings(p, port);
-            });
+            TestHost.Start(p => server = TestHost.Serve(p, true, out _));
             try
             {
                 AndroidHost.Run(() =>

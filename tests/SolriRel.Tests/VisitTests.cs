@@ -2,11 +2,9 @@ using System;
 using System.Data;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Android.Host;
 using SolriRel.Tools;
-using SolriRel.Tools.DataControls;
 using Xunit;
 
 namespace SolriRel.Tests
@@ -24,31 +22,21 @@ namespace SolriRel.Tests
             }
         }
 
-        static object Sql(string sql)
-        {
-            using (TConnection conn = new TConnection())
-            using (TQuery q = new TQuery(conn))
-            {
-                if (!sql.StartsWith("select")) return q.Execute(sql);
-                q.Open(sql);
-                return q.NextRecord() ? q.sqlReader[0] : null;
-            }
-        }
-
         // An unsent answer of the form at point 1.
         static void AddFormData(int formid)
         {
-            Sql("insert into OutMobileData(uniqueid,poiid,keyid,formid,layoutid,masterlayoutid,masterkeyid,masterformid,issend) values('u1',1,1," + formid + ",1,-1,-1,-1,0)");
+            TestHost.Scalar("insert into OutMobileData(uniqueid,poiid,keyid,formid,layoutid,masterlayoutid,masterkeyid,masterformid,issend) values('u1',1,1," + formid + ",1,-1,-1,-1,0)");
         }
 
-        // Starts a visit at point 1 from the point list, as the person does; atStart runs once the database exists.
-        static string StartVisit(Action<string> prepare, Action atStart = null)
+        // Starts a visit at point 1 from the point list, as the person does, and waits until opened holds
+        // (by default: the visit screen is on top); atStart runs once the database exists.
+        static string StartVisit(Action<string> prepare, Action atStart = null, Func<bool> opened = null)
         {
             TestHost.Start(prepare);
             atStart?.Invoke();
             foreach (var c in new[] { "tap btnpoilist", "item lstpoi 0", "dialog 0", "tap btncommitvisit" })
                 AndroidHost.Command(c);
-            Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is VisitActivity));
+            Assert.True(AndroidHost.WaitFor(opened ?? (() => AndroidHost.Top is VisitActivity)));
             return AndroidHost.Screen();
         }
 
@@ -61,15 +49,7 @@ namespace SolriRel.Tests
             string screen = StartVisit(p =>
             {
                 Edit(p, "mobileforms.xml", t => { foreach (DataRow r in t.Select("id = 6")) r.Delete(); });
-                string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "solrirel-visit-" + Guid.NewGuid().ToString("N"))).FullName;
-                foreach (string f in Directory.GetFiles(p, "*.xml"))
-                    File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
-                TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-                l.Start();
-                int port = ((IPEndPoint)l.LocalEndpoint).Port;
-                l.Stop();
-                server = SolriRel.Server.Program.Start(port, folder);
-                File.WriteAllText(Path.Combine(p, "settings.xml"), "<NewDataSet><settings><url>127.0.0.1:" + port + "</url></settings></NewDataSet>");
+                server = TestHost.Serve(p, false, out _);
             }, () => AddFormData(2));
             try
             {
@@ -82,22 +62,22 @@ namespace SolriRel.Tests
 
                 // No fix yet: nothing is stored, and the fix is announced when it arrives.
                 AndroidHost.Command("tap btnconfirmid");
-                Assert.Null(Sql("select poiid from OutPoiGPS"));
+                Assert.Null(TestHost.Scalar("select poiid from OutPoiGPS"));
                 AndroidHost.Command("gps 41.5 29.5");
                 Assert.Contains(Language.GET_MSG_KONUMGELDI(), AndroidHost.Toasts);
                 AndroidHost.Command("tap btnconfirmid");
-                Assert.Equal(41.5, Convert.ToDouble(Sql("select gpslat from OutPoiGPS where poiid = 1")));
+                Assert.Equal(41.5, Convert.ToDouble(TestHost.Scalar("select gpslat from OutPoiGPS where poiid = 1")));
                 // A stored position is not replaced from the visit screen.
                 AndroidHost.Command("gps 42.5 29.5");
                 AndroidHost.Command("tap btnconfirmid");
-                Assert.Equal(41.5, Convert.ToDouble(Sql("select gpslat from OutPoiGPS where poiid = 1")));
+                Assert.Equal(41.5, Convert.ToDouble(TestHost.Scalar("select gpslat from OutPoiGPS where poiid = 1")));
 
                 AndroidHost.Command("tap btnendvisitid");
                 AndroidHost.Command("button yes");
                 // The visit is closed with the last fix, then the sync sends it and returns to the point list.
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));
-                Assert.Equal(42.5, Convert.ToDouble(Sql("select egpslat from OutVisit where poiid = 1 and isvisitcomplete = 1")));
-                Assert.True(Convert.ToBoolean(Sql("select issend from OutVisit where poiid = 1 and isvisitcomplete = 1")));
+                Assert.Equal(42.5, Convert.ToDouble(TestHost.Scalar("select egpslat from OutVisit where poiid = 1 and isvisitcomplete = 1")));
+                Assert.True(Convert.ToBoolean(TestHost.Scalar("select issend from OutVisit where poiid = 1 and isvisitcomplete = 1")));
             }
             finally { AndroidHost.Stop(); server?.Stop(); }
         }
@@ -130,12 +110,10 @@ namespace SolriRel.Tests
         [Fact]
         public void FirstVisitFormOpensOnce()
         {
-            TestHost.Start(p => Edit(p, "mobileforms.xml", t => t.Select("id = 7")[0]["isaftervisit"] = true));
+            StartVisit(p => Edit(p, "mobileforms.xml", t => t.Select("id = 7")[0]["isaftervisit"] = true), null,
+                () => AndroidHost.Top is CustomActivity && App.Current.customid == 7);
             try
             {
-                foreach (var c in new[] { "tap btnpoilist", "item lstpoi 0", "dialog 0", "tap btncommitvisit" })
-                    AndroidHost.Command(c);
-                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is CustomActivity && App.Current.customid == 7));
                 AndroidHost.Run(() => AndroidHost.Top.StartActivity(typeof(VisitActivity)));
                 Assert.False(AndroidHost.WaitFor(() => !(AndroidHost.Top is VisitActivity), 2000));
             }
