@@ -52,6 +52,21 @@ namespace Android.Widget
     {
         public AutoCompleteTextView(Context context) : base(context) { }
         public IListAdapter Adapter { get; set; }
+
+        // The drop-down: from two typed characters on, the entries of which a word starts with the text.
+        internal List<string> Suggestions()
+        {
+            var found = new List<string>();
+            var aa = Adapter as ArrayAdapter;
+            if (aa == null || Text.Length < 2) return found;
+            foreach (object o in aa.items)
+            {
+                string s = Convert.ToString(o);
+                foreach (string w in s.Split(' '))
+                    if (s != Text && w.StartsWith(Text, StringComparison.CurrentCultureIgnoreCase)) { found.Add(s); break; }
+            }
+            return found;
+        }
     }
 
     public class Button : TextView

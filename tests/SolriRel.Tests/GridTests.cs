@@ -87,6 +87,10 @@ namespace SolriRel.Tests
                 Save();
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! " + Language.MSG_ZORALANDEGER[0])));
 
+                // A row locked by its check box (LOCKT) clears what is typed into it.
+                Do("check " + View("Ekmek", 6), "type " + View("Ekmek", 7) + " x");
+                Assert.Contains(" " + View("Ekmek", 7) + " = \"\"", AndroidHost.Command("screen"));
+
                 Do("tap " + View("Filtre", 0));
                 Do("type " + View("Ürün", 1) + " Ekm", "tap btnOk");
                 string screen = AndroidHost.Command("screen");

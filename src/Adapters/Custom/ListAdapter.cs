@@ -562,7 +562,9 @@ namespace SolriRel.Adapters.Custom
 									// string is stored, so the row still counts as edited.
 									if (item1.islocked)
 									{
-										et_alfa.Text = "";
+										// Clearing raises this handler again; it then finds the text empty.
+										if (et_alfa.Text != "")
+											et_alfa.Text = "";
 										item1.values[valueindex] = et_alfa.Text;
 										item1.isrowchanged = true;
 										item1.isedited = true;

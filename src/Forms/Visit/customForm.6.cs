@@ -92,6 +92,8 @@ namespace SolriRel.Forms.Visit
                         {
                             if (App.Current.isaftervisitactive == true)
                             {
+                                // The visit ends here, so later forms (point info, new point) take their own branch.
+                                App.Current.isaftervisitactive = false;
                                 Tools.DataControls.VisitControl.StartAndEndVisit(activity, App.Current.activepoi_id, App.Current.lat, App.Current.lng, System.DateTime.Now);
                                 Intent intt = new Intent(activity, typeof(TransferActivity));
                                 intt.PutExtra(Messages.INT_ISGETLASTDATA, false);

@@ -70,6 +70,13 @@ namespace Android.Host
                     Enabled(sp, arg).SetSelection(Index(rest, sp.adapter == null ? 0 : sp.adapter.Count), false);
                     return;
                 case "item":
+                    var ac = Find(arg) as AutoCompleteTextView;
+                    if (ac != null)
+                    {
+                        var sugg = ac.Suggestions();
+                        ac.Text = sugg[Index(rest, sugg.Count)];
+                        return;
+                    }
                     var lv = Find(arg) as ListView;
                     if (lv == null) throw new HostError(arg + " is no list");
                     var rows = lv.Children.ToList();
@@ -252,6 +259,8 @@ namespace Android.Host
             else if (v is ImageView) line = "ImageView " + name + (((ImageView)v).bitmap != null ? " (image)" : "");
             else if (v is SignatureCaptureView) line = "SignatureCaptureView " + name + " (" + ((SignatureCaptureView)v).AllPaths.Count + " strokes)";
             else if (!(v is ViewGroup) || AppResources.IdName(v.Id) != null || v.HasClick || prefix != "") line = v.GetType().Name + " " + name;
+            if (v is AutoCompleteTextView && ((AutoCompleteTextView)v).Suggestions().Count > 0)
+                line += "  suggestions [" + string.Join(" | ", ((AutoCompleteTextView)v).Suggestions().Select((t, i) => i + ") " + t)) + "]";
             if (line != null)
             {
                 sb.Append(' ', depth * 2).Append(prefix).Append(line).Append(v.Enabled ? "" : " (disabled)").AppendLine();
