@@ -65,11 +65,39 @@ namespace SolriRel.Tests
                 Assert.Contains("= \"5\"", screen);
                 Assert.Contains("[x]", screen);
                 Assert.Contains("= \"taze\"", screen);
+                // The LOCKCH box that came back checked can be unchecked.
+                Do("check " + View("Süt 1L", 5));
+                Assert.DoesNotContain("[x]", AndroidHost.Command("screen"));
                 Do("tap " + View("Yoğurt 500g", 9));
                 Assert.Contains("= \"alt form\"", AndroidHost.Command("screen"));
                 // Cancelling the sub-form raises CancelEvent and DismissEvent: it closes once, no crash.
                 Do("tap btnBack");
                 Assert.Null(AndroidHost.Dialog);
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // A row shown again in another row's view (after a filter or a barcode) shows its own
+        // values past a lookup column without a source, and its own saved LOCKT lock.
+        [Fact]
+        public void RecycledRowViewShowsItsOwnRow()
+        {
+            TestHost.Start(p => VisitTests.Edit(p, "mobilefields.xml", t => t.Select("fieldnm = 'intval1'")[0]["sourcetable"] = ""));
+            try
+            {
+                OpenForm(2, "Raf Sayımı");
+                Keypad(View("Süt 1L", 3), "5");
+                Do("check " + View("Süt 1L", 5), "check " + View("Ekmek", 6));
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => !(AndroidHost.Top is CustomActivity)));
+
+                // "Stokta" on by default: only Süt (Var checked) is shown at first.
+                VisitTests.Edit(TestHost.Personal, "mobilefilters.xml", t => t.Select("id = 2013")[0]["defaultvalue"] = "1");
+                OpenForm(2, "Raf Sayımı");
+                Do("type " + View("Süt 1L", 7) + " abc", "tap " + View("Barkod", 0), "scan 8690000000028");
+                Assert.Contains(" " + View("Ekmek", 7) + " = \"\"", AndroidHost.Command("screen"));
+                Do("type " + View("Ekmek", 7) + " x");
+                Assert.Contains(" " + View("Ekmek", 7) + " = \"\"", AndroidHost.Command("screen"));
             }
             finally { AndroidHost.Stop(); }
         }

@@ -11,7 +11,7 @@ namespace SolriRel.Tests
 {
     public class VisitTests
     {
-        static void Edit(string personal, string file, Action<DataTable> edit)
+        internal static void Edit(string personal, string file, Action<DataTable> edit)
         {
             string path = Path.Combine(personal, file);
             using (DataSet ds = new DataSet())

@@ -53,7 +53,7 @@ namespace SolriRel.Adapters.Custom
 						{
 							if (Convert.ToBoolean(pitems[i].values[j]))
 							{
-								pitems[i].ischeckedobj = i;
+								pitems[i].ischeckedobj = j;
 							}
 						}
 					}
@@ -415,6 +415,10 @@ namespace SolriRel.Adapters.Custom
 		}
 
 		SolriRel.Tools.KeyPadDialog2 _keypaddialog;
+		// The keypad and its dialog serve every click: the handlers added last are kept here, so
+		// the next click removes them before adding its own.
+		EventHandler _keypadclose;
+		EventHandler _keypaddismiss;
 		protected override void Dispose(bool disposing)
 		{
 			// Failures are swallowed so the keypad, the holders, and base.Dispose are still
@@ -649,11 +653,8 @@ namespace SolriRel.Adapters.Custom
 										_keypaddialog.lstdata = item1;
 										_keypaddialog.lstinx = valueindex;
 
-										_keypaddialog.OnDlgClose -= delegate(object s1, EventArgs e1)
-										{
-											return;
-										};
-										_keypaddialog.OnDlgClose += delegate(object s1, EventArgs e1)
+										_keypaddialog.OnDlgClose -= _keypadclose;
+										_keypaddialog.OnDlgClose += _keypadclose = delegate(object s1, EventArgs e1)
 										{
 											_keypaddialog.dlg.Hide();
 											if (_keypaddialog.isresultok)
@@ -805,11 +806,8 @@ namespace SolriRel.Adapters.Custom
 											_isnumericdialogopen = false;
 										};
 
-										_keypaddialog.dlg.DismissEvent -= delegate(object s1, EventArgs e1)
-										{
-											return;
-										};
-										_keypaddialog.dlg.DismissEvent += delegate(object s1, EventArgs e1)
+										_keypaddialog.dlg.DismissEvent -= _keypaddismiss;
+										_keypaddialog.dlg.DismissEvent += _keypaddismiss = delegate(object s1, EventArgs e1)
 										{
 											if (_keypaddialog != null)
 											{
@@ -1246,52 +1244,53 @@ namespace SolriRel.Adapters.Custom
 					}
 				}
 
-				// The lock is worked out here, only when the row view is first inflated. The first
-				// LOCKT or LOCKF checkbox with a value decides it. A null LOCKT value does not
-				// stop the search, but a null LOCKF value locks the row.
-				bool locked = false;
-				for (int i = 0; i < itemsinfo.fieldtypes.Count; i++)
-				{
-					int objtype = Convert.ToInt32(itemsinfo.fieldtypes[i]);
-					if (objtype == 6)
-					{
-						if (itemsinfo.onchanges[i] != null)
-						{
-							if (itemsinfo.onchanges[i].IndexOf("LOCKT") != -1)
-							{
-								if (item.values[i] != null)
-								{
-									locked = Convert.ToBoolean(item.values[i]);
-									break;
-								}
-								else
-								{
-									locked = false;
-								}
-							}
-							else if (itemsinfo.onchanges[i].IndexOf("LOCKF") != -1)
-							{
-								if (item.values[i] != null)
-								{
-									locked = !Convert.ToBoolean(item.values[i]);
-									break;
-								}
-								else
-								{
-									locked = true;
-									break;
-								}
-							}
-						}
-					}
-				}
-				item.islocked = locked;
 				view.SetTag(Resource.Layout.drLineNormal, holder);
 			}
 			else
 			{
 				holder = (ViewHolder)view.GetTag(Resource.Layout.drLineNormal);
 			}
+
+			// The lock is worked out at every bind, for a recycled row view too. The first
+			// LOCKT or LOCKF checkbox with a value decides it. A null LOCKT value does not
+			// stop the search, but a null LOCKF value locks the row.
+			bool locked = false;
+			for (int i = 0; i < itemsinfo.fieldtypes.Count; i++)
+			{
+				int objtype = Convert.ToInt32(itemsinfo.fieldtypes[i]);
+				if (objtype == 6)
+				{
+					if (itemsinfo.onchanges[i] != null)
+					{
+						if (itemsinfo.onchanges[i].IndexOf("LOCKT") != -1)
+						{
+							if (item.values[i] != null)
+							{
+								locked = Convert.ToBoolean(item.values[i]);
+								break;
+							}
+							else
+							{
+								locked = false;
+							}
+						}
+						else if (itemsinfo.onchanges[i].IndexOf("LOCKF") != -1)
+						{
+							if (item.values[i] != null)
+							{
+								locked = !Convert.ToBoolean(item.values[i]);
+								break;
+							}
+							else
+							{
+								locked = true;
+								break;
+							}
+						}
+					}
+				}
+			}
+			item.islocked = locked;
 
 
 			// A row color overrides everything. Otherwise a mandatory row stays IndianRed until it
@@ -1343,7 +1342,8 @@ namespace SolriRel.Adapters.Custom
 							{
 								spn.Tag = tag;
 							}
-							if (item.values[i] != null)
+							// A lookup with no source table has no adapter to match the value against.
+							if (item.values[i] != null && holder.adapters[i] != null)
 							{
 								bool ismatched = false;
 								for (int j = 0; j < holder.adapters[i].Count; j++)
@@ -1441,7 +1441,7 @@ namespace SolriRel.Adapters.Custom
 							{
 								lbl_view.Tag = tag;
 							}
-							lbl_view.Text = item.values[i].ToString();
+							lbl_view.Text = Convert.ToString(item.values[i]);
 							break;
 						case 20://buton
 							Button b = (Button)holder.objects[i];
@@ -1450,7 +1450,7 @@ namespace SolriRel.Adapters.Custom
 								b.Tag = tag;
 							}
 
-							// Photo buttons show photo_add once a file name is stored. Other
+							// Photo buttons show photo_add once a file name is stored. Child-form
 							// buttons show ok only for the value "1".
 							if (itemsinfo.sourcetableandfilters[i] == "pht")
 							{
@@ -1476,7 +1476,7 @@ namespace SolriRel.Adapters.Custom
 							}
 							else
 							{
-								if (itemsinfo.sourcetableandfilters[i].IndexOf("f:") != 1)
+								if (itemsinfo.sourcetableandfilters[i].IndexOf("f:") != -1)
 								{
 									if (item.values[i] != null)
 									{
