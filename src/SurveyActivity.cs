@@ -125,7 +125,7 @@ namespace SolriRel
 		/// <summary>
 		/// Creates the empty target file in the personal folder and passes its URI as ExtraOutput
 		/// so the camera writes the image there. Request code is 200. If no camera app is found,
-		/// nothing is started.
+		/// nothing is started and iscameraopened is cleared.
 		/// </summary>
 		public void TakeAPicture(string filename)
 		{
@@ -148,6 +148,8 @@ namespace SolriRel
 
 				StartActivityForResult(intent, 200);
 			}
+			else
+				iscameraopened = false;
 		}
 		void CustomSor_DlgConfirmClick(object sender, DialogClickEventArgs e)
 		{
@@ -295,10 +297,13 @@ namespace SolriRel
 				if ((lastQ != null)&&(!iscameraopened))
 				{
 				   iscameraopened=true;
-					// Each photo gets a unique name such as "ph<guid>.jpg". It is added to the
-					// shown question's list, and the toast shows the running count.
+					// Each photo gets a unique name such as "ph<guid>.jpg". Once the camera has
+					// started, it is added to the shown question's list, and the toast shows the
+					// running count.
 					string blny=string.Format("ph{0}.jpg",System.Guid.NewGuid());
 					TakeAPicture(blny);
+					if (!iscameraopened)
+						return;
 					lastQ.PhotoFile.Add(blny);
 					RunOnUiThread(new Action(() =>
 						{

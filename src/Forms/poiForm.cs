@@ -319,6 +319,12 @@ namespace SolriRel.Forms
                             {
                                 if (string.IsNullOrEmpty(selectedfiltervalue) == true)
                                 {
+                                    if (progressDialog != null)
+                                    {
+                                        progressDialog.Dismiss();
+                                        progressDialog.Dispose();
+                                    }
+                                    progressDialog = null;
                                     return;
                                 }
 
@@ -605,7 +611,7 @@ namespace SolriRel.Forms
             _ismanager = Tools.Parameters.IsManager();
 
             // A manager starts in group mode, day 8. The code falls back to today's weekday when
-            // there are no groups or PrepareMnData leaves mndata null.
+            // there are no groups or PrepareMnData throws or leaves mndata null.
             if (_ismanager)
             {
                 activeday = 8;
@@ -638,6 +644,12 @@ namespace SolriRel.Forms
                 }
                 catch
                 {
+                    _ismanager = false;
+                    activeday = (int)DateTime.Today.DayOfWeek;
+                    if (this.activeday == 0)
+                    {
+                        this.activeday = 7;
+                    }
                 }
             }
             else
@@ -755,6 +767,13 @@ namespace SolriRel.Forms
                     App.Current.customid = -1;
                     App.Current.customdescription = "";
                     App.Current.iscustommulti = false;
+
+                    if (progressDialog != null)
+                    {
+                        progressDialog.Dismiss();
+                        progressDialog.Dispose();
+                    }
+                    progressDialog = null;
 
                     this.activity.StartActivity(myIntent);
                     this.activity.Finish();
@@ -1200,7 +1219,7 @@ namespace SolriRel.Forms
                         // becomes "41.0082". The description in parentheses serves as the pin
                         // label.
                         Android.Net.Uri gmmIntentUri = Android.Net.Uri.Parse("geo:0,0?q=" + lat.ToString().Replace(",", ".") +
-                                              "," + lng.ToString().Replace(",", ".") + " (" + SortedList[this._tmp_selectedid].description + ")");
+                                              "," + lng.ToString().Replace(",", ".") + " (" + System.Uri.EscapeDataString(SortedList[this._tmp_selectedid].description) + ")");
                         Intent mapIntent = new Intent(Intent.ActionView, gmmIntentUri);
                         this.activity.StartActivity(mapIntent);
                     }
@@ -1210,7 +1229,7 @@ namespace SolriRel.Forms
                     if (_isgpsexists)
                     {
                         Android.Net.Uri gmmIntentUri = Android.Net.Uri.Parse("geo:0,0?q=" + lat.ToString().Replace(",", ".") +
-                                              "," + lng.ToString().Replace(",", ".") + " (" + SortedList[this._tmp_selectedid].description + ")");
+                                              "," + lng.ToString().Replace(",", ".") + " (" + System.Uri.EscapeDataString(SortedList[this._tmp_selectedid].description) + ")");
                         Intent mapIntent = new Intent(Intent.ActionView, gmmIntentUri);
                         this.activity.StartActivity(mapIntent);
                     }

@@ -441,7 +441,8 @@ namespace SolriRel.Forms
                     lst_.Adapter = adapter_visit;
 
                     // Button states are refreshed after the list, and CheckDuty also reloads the
-                    // after-visit form fields.
+                    // after-visit form fields, so the first-visit form's title is kept first.
+                    string visitfirstdesc = _aftervisitformdesc;
                     CheckDuty();
                     CheckNotVisitRecord();
                     System.GC.Collect(System.GC.MaxGeneration);
@@ -460,7 +461,7 @@ namespace SolriRel.Forms
                             myIntent.PutExtra(Messages.INT_ISCUSTOMERINFO, false);
                             myIntent.PutExtra(Messages.INT_ISMERCHINFO, false);
                             myIntent.PutExtra(Messages.INT_CUSTOMFORMID, visitfirstcustomid);
-                            myIntent.PutExtra(Messages.INT_CUSTOMDESC, _aftervisitformdesc);
+                            myIntent.PutExtra(Messages.INT_CUSTOMDESC, visitfirstdesc);
                             myIntent.PutExtra(Messages.INT_SAVEENABLED, true);
                             myIntent.PutExtra(Messages.INT_ISCUSTOMMULTI, false);
                             App.Current.activepoi_id = App.Current.activepoi_id;
@@ -469,7 +470,7 @@ namespace SolriRel.Forms
                             App.Current.iscustomerinfo = false;
                             App.Current.ismerchinfo = false;
                             App.Current.customid = visitfirstcustomid;
-                            App.Current.customdescription = _aftervisitformdesc;
+                            App.Current.customdescription = visitfirstdesc;
                             App.Current.iscustommulti = false;
                             App.Current.isaftervisitactive = false;
                             // Sets isvisitfirstscreen, and keeps isaftervisitactive false, for the
@@ -750,8 +751,8 @@ namespace SolriRel.Forms
                                                 query.Open("select formid from OutMobileData " +
                                                          "  where formid = " + Convert.ToInt32(forms.Tables[0].Rows[i]["id"]).ToString() +
                                                          "   and poiid = " + App.Current.activepoi_id.ToString() + 
-                                                         "  and issend = 1  ");
-                                                if (query.NextRecord() && App.Current.isvisitwithsaveoption == true)
+                                                         "  and issend = 0  ");
+                                                if (!query.NextRecord() && App.Current.isvisitwithsaveoption == true)
                                                 {
                                                     if (Convert.ToBoolean(forms.Tables[0].Rows[i]["ismandatory"]) == true)
                                                     {
@@ -1094,6 +1095,7 @@ namespace SolriRel.Forms
                                     }
                                     else
                                     {
+                                        _isbtnexist = false;
                                         activity.RunOnUiThread(() =>
                                         {
                                             Toast.MakeText(activity, Language.GET_MSG_KONUMKAPTKR(), ToastLength.Long).Show();
@@ -1350,7 +1352,7 @@ namespace SolriRel.Forms
                                         {
                                             activity.RunOnUiThread(() =>
                                             {
-                                                Toast.MakeText(activity, paramarr[3], ToastLength.Long).Show();
+                                                Toast.MakeText(activity, paramarr.Length > 3 ? paramarr[3] : "", ToastLength.Long).Show();
                                             });
                                             return;
                                         }

@@ -59,6 +59,42 @@ namespace SolriRel.Tests
             finally { AndroidHost.Stop(); }
         }
 
+        // A manager whose group column pois.xml lacks gets the weekday list and can pick a day.
+        [Fact]
+        public void ManagerWithoutTheGroupColumnPicksADay()
+        {
+            TestHost.Start(p => File.WriteAllText(Path.Combine(p, "parameters.xml"),
+                "<NewDataSet><parameters><param>ISMANAGER</param></parameters><parameters><param>MNGRPFLD_bolge</param></parameters></NewDataSet>"));
+            try
+            {
+                AndroidHost.Command("tap btnpoilist");
+                AndroidHost.Command("tap btn01");
+                Assert.Contains("Yıldız Bakkal [10:30-11:30]", AndroidHost.Command("dialog 2"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // A manager picking the group whose value is empty text: the loading dialog goes away.
+        [Fact]
+        public void ManagerPicksAnEmptyGroup()
+        {
+            TestHost.Start(p =>
+            {
+                File.WriteAllText(Path.Combine(p, "parameters.xml"),
+                    "<NewDataSet><parameters><param>ISMANAGER</param></parameters><parameters><param>MNGRPFLD_region</param></parameters></NewDataSet>");
+                string f = Path.Combine(p, "pois.xml");
+                File.WriteAllText(f, File.ReadAllText(f).Replace("<region>AVRUPA</region>", "<region></region>"));
+            });
+            try
+            {
+                AndroidHost.Command("tap btnpoilist");
+                AndroidHost.Command("tap btn01");
+                AndroidHost.Command("dialog 0");
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Dialog == null));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
         // "Not visited" in the visit dialog opens the reason page; saving stores the reason with
         // its description and returns to the list.
         [Fact]

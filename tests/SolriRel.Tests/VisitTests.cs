@@ -125,29 +125,35 @@ namespace SolriRel.Tests
         [InlineData("duty")]
         [InlineData("form")]
         [InlineData("gps")]
+        [InlineData("multi")]     // the multiple-entry form 3 has no entry here
+        [InlineData("location")]  // the location service is off
         public void EndOfVisitRefusals(string missing)
         {
             StartVisit(p =>
             {
                 if (missing == "duty")  // mandatory store duty 3 also at point 1
                     Edit(p, "dutypois.xml", t => { DataRow r = t.NewRow(); r["dutyid"] = 3; r["poiid"] = 1; t.Rows.Add(r); });
-                if (missing == "form")
-                    Edit(p, "mobileforms.xml", t => t.Select("id = 1")[0]["ismandatory"] = true);
+                if (missing == "form" || missing == "multi")
+                    Edit(p, "mobileforms.xml", t => t.Select(missing == "form" ? "id = 1" : "id = 3")[0]["ismandatory"] = true);
                 if (missing == "gps")
                     Edit(p, "parameters.xml", t => { DataRow r = t.NewRow(); r["param"] = "GPSONEXIT"; t.Rows.Add(r); });
             });
             try
             {
-                AndroidHost.Command("gps 41.5 29.5");
+                AndroidHost.Command(missing == "location" ? "gps off" : "gps 41.5 29.5");
                 AndroidHost.Command("tap btnendvisitid");
                 Assert.Null(AndroidHost.Dialog);
                 Assert.Contains(missing == "duty" ? Messages.WARN_MANDATORYDUTYEXISTS()
-                    : missing == "form" ? Messages.WARN_MANDATORYFORMEXISTS + "Mağaza Denetimi" : Messages.WARN_GPSONEXIT, AndroidHost.Toasts);
+                    : missing == "form" ? Messages.WARN_MANDATORYFORMEXISTS + "Mağaza Denetimi"
+                    : missing == "multi" ? Messages.WARN_MANDATORYFORMEXISTS + "Rakip Aktivite"
+                    : missing == "location" ? Language.GET_MSG_KONUMKAPTKR() : Messages.WARN_GPSONEXIT, AndroidHost.Toasts);
 
-                if (missing == "form")
-                    AddFormData(1);
+                if (missing == "form" || missing == "multi")
+                    AddFormData(missing == "form" ? 1 : 3);
                 if (missing == "gps")
                     AndroidHost.Command("tap btnconfirmid");
+                if (missing == "location")
+                    AndroidHost.Command("gps 41.5 29.5");
                 if (missing != "duty")
                 {
                     AndroidHost.Command("tap btnendvisitid");

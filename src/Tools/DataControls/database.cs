@@ -233,6 +233,12 @@ namespace SolriRel.Tools.DataControls
                 sqlConn.Open();
             }
 
+            if (sqlReader != null)
+            {
+                sqlReader.Close();
+                sqlReader.Dispose();
+            }
+            sqlReader = null;
             if (sqlComm != null)
             {
                 sqlComm.Dispose();
