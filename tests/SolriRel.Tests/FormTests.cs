@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Android.Host;
 using Xunit;
@@ -60,11 +61,34 @@ namespace SolriRel.Tests
             return TestHost.Row("select " + columns + " from OutMobileData where formid = " + formid + " and layoutid = " + layoutid);
         }
 
+        // A prepare step's edit of the test's own copy of a data file: each text is replaced by the one after it.
+        static void Replace(string personal, string file, params string[] pairs)
+        {
+            string path = Path.Combine(personal, file), s = File.ReadAllText(path);
+            for (int i = 0; i < pairs.Length; i += 2) s = s.Replace(pairs[i], pairs[i + 1]);
+            File.WriteAllText(path, s);
+        }
+
+        // The Replace pair that puts more layouts on a form's tab in mobileattlayouts.xml.
+        static string[] AddLayouts(int formid, string tab, params int[] layoutids)
+        {
+            return new[] { "</NewDataSet>", string.Concat(layoutids.Select(l => "<mobileattlayouts><mobileformid>" + formid + "</mobileformid><mobileformlayoutid>" + l +
+                "</mobileformlayoutid><Tabname>" + tab + "</Tabname></mobileattlayouts>")) + "</NewDataSet>" };
+        }
+
+        // Every row saved under the condition, and those with rtyp 1 and issend 0.
+        static object[] Rtyp1Unsent(string where)
+        {
+            return TestHost.Row("select count(*), sum(rtyp = 1 and not issend) from OutMobileData where " + where);
+        }
+
         // Each field type of the sample form is filled, saved and shown again when the form reopens.
+        // Teslim Tarihi starts as "-" (no date picked yet); Kampanya Var starts checked (defval 1)
+        // and the check clears it.
         [Fact]
         public void FormSavesAndReopensAnswers()
         {
-            TestHost.Start();
+            TestHost.Start(p => Replace(p, "mobilelayouts.xml", "<caption>Teslim Tarihi</caption>", "<caption>Teslim Tarihi</caption><sourcetable>-</sourcetable>"));
             try
             {
                 OpenForm(1, "Mağaza Denetimi");
@@ -79,25 +103,26 @@ namespace SolriRel.Tests
 
                 Assert.Equal(new object[] { "Ali Veli", 0L, false }, Row("strval1, rtyp, issend", 1, 102));
                 Assert.Equal(new object[] { 2L, 12.0, 7.5 }, new[] { Row("intval1", 1, 101)[0], Row("dblval1", 1, 104)[0], Row("dblval2", 1, 107)[0] });
-                Assert.Equal(new object[] { true, new DateTime(2030, 5, 1), "Raf düzenli" }, new[] { Row("chkval1", 1, 106)[0], Row("dtval1", 1, 105)[0], Row("notval", 1, 103)[0] });
+                Assert.Equal(new object[] { false, new DateTime(2030, 5, 1), "Raf düzenli" }, new[] { Row("chkval1", 1, 106)[0], Row("dtval1", 1, 105)[0], Row("notval", 1, 103)[0] });
 
                 OpenForm(1, "Mağaza Denetimi");
                 string screen = AndroidHost.Command("screen");
                 Assert.Contains("= 1) Boğaziçi Süt", screen);
                 Assert.Contains("\"Ali Veli\"", screen);
                 Assert.Contains("\"01.05.2030\"", screen);
-                Assert.Contains("[x]", screen);
+                Assert.Contains("[ ]", screen);
                 Do("tap " + View("Detay", 0));
                 Assert.Contains("= \"8690000000011\"", AndroidHost.Command("screen"));
             }
             finally { AndroidHost.Stop(); }
         }
 
-        // Point info answers carry rtyp 1 and issend 0 (the column order of the named INSERTs).
+        // Point info answers carry rtyp 1 and issend 0 (the column order of the named INSERTs), for
+        // each field type (with Marka, Raf Sayısı, Teslim Tarihi and Fiyat added: 1, 2, 4, 5, 6, 10).
         [Fact]
         public void PointInfoSavesWithItsRtyp()
         {
-            TestHost.Start();
+            TestHost.Start(p => Replace(p, "mobileattlayouts.xml", AddLayouts(4, "Müşteri", 101, 104, 105, 107)));
             try
             {
                 TestHost.Open<CustomActivity>(() =>
@@ -113,23 +138,53 @@ namespace SolriRel.Tests
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));
                 Assert.Equal(new object[] { "Ayşe Kaya", 1L, false }, Row("strval3, rtyp, issend", 4, 403));
                 Assert.Equal(new object[] { "02161234567", 1L, false }, Row("strval1, rtyp, issend", 4, 401));
+                Assert.Equal(new object[] { 8L, 8L }, Rtyp1Unsent("formid = 4"));
             }
             finally { AndroidHost.Stop(); }
         }
 
-        // The save is refused with the code's message while a FORCED field is empty or two
-        // CHECKSAME fields differ; NOSMLTODAY refuses a past date.
+        // Sub-form answers of a point info form with a grid carry rtyp 1 and issend 0 too, for
+        // each field type the sub-form has (with Marka and Fiyat added: 1, 2, 4, 5, 6 and 10).
+        [Fact]
+        public void SubFormRowsSaveWithTheirRtyp()
+        {
+            TestHost.Start(p => Replace(p, "mobileattlayouts.xml", AddLayouts(7, "Detay", 101, 107)));
+            try
+            {
+                TestHost.Open<CustomActivity>(() =>
+                {
+                    App.Current.activepoi_id = 1;
+                    App.Current.poi_customformid = 2;
+                    App.Current.iscustomerinfo = true;
+                    App.Current.ismerchinfo = false;
+                });
+                Keypad(View("Süt 1L", 3), "5");
+                Do("check " + View("Süt 1L", 5), "tap " + View("Yoğurt 500g", 9), "tap btnSave");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));
+                Assert.Equal(new object[] { 6L, 6L }, Rtyp1Unsent("masterlayoutid = 201"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // The save is refused with the code's message while a FORCED field (here also the
+        // multi-line Notlar) is empty or two CHECKSAME fields differ; NOSMLTODAY refuses a past
+        // date. Marka's trigger ids are 3 and 13 here: its id 1 leaves Kampanya Var enabled.
         [Fact]
         public void SaveAndDateRulesRefuse()
         {
-            TestHost.Start();
+            TestHost.Start(p => Replace(p, "mobilelayouts.xml", "<caption>Notlar</caption>", "<caption>Notlar</caption><isforced>true</isforced>", "CHENB3|", "CHENB3,13|"));
             try
             {
                 OpenForm(1, "Mağaza Denetimi");
                 Save();
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! Yetkili" + Language.MSG_VERIGIRYAP[0])));
+                Do("type " + View("Yetkili") + " Ali");
+                Save();
+                Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! Notlar" + Language.MSG_VERIGIRYAP[0])));
 
-                Do("type " + View("Yetkili") + " Ali", "tap " + View("Detay", 0));
+                Do("select " + View("Marka") + " 2", "select " + View("Marka") + " 0", "check " + View("Kampanya Var"));
+                Do("type " + View("Notlar") + " x", "tap " + View("Detay", 0));
                 Do("type " + View("Ürün Barkodu") + " 8690000000011", "type " + View("Barkod Tekrar") + " 8690000000012");
                 Save();
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Toasts.Contains("HATA!! " + Language.MSG_DEGERAYNIOLMALI[0] + ":Barkod Tekrar")));

@@ -70,11 +70,11 @@ public partial class customForm : IDisposable
 					{
 						index = ((ArrayAdapter<LookupData>)spinner.Adapter).GetItem((int)((AdapterView)spinner).SelectedItemId).Id;
 					}
-					// The selected Id is looked for as a substring of the part of unboundscript
-					// before the first '|'. With no selection it is -1. For example, with
-					// "3,5|,12,14," choosing Id 5 disables layouts 12 and 14, and any other choice
-					// enables them again.
-					if(prm.Split('|')[0].IndexOf(index.ToString()) != -1)
+					// The selected Id is looked for as a whole comma-separated entry of the part
+					// of unboundscript before the first '|', after "CHENB". With no selection it is
+					// -1. For example, with "CHENB3,5|,12,14," choosing Id 5 disables layouts 12
+					// and 14, and any other choice (1 too) enables them again.
+					if(Array.IndexOf(prm.Split('|')[0].Replace("CHENB", "").Split(','), index.ToString()) != -1)
 					{
 						for (int rc=0;rc<createdlistdata.Count;rc++)
 						{
@@ -563,9 +563,22 @@ public partial class customForm : IDisposable
 		}
 		ListContainer lc = new ListContainer ();
 		lc.layoutid = Convert.ToInt32(dr["id"]);
+		lc.caption = dr["caption"].ToString ();
 		lc.dataobject = _ed;
 		lc.fieldnm = dr["fieldnm"].ToString ();
 		lc.fieldtype = Convert.ToInt32(dr["typ"]);
+		// Required as the single-line field is: FORCED, or else the isforced column.
+		lc.isforced = Convert.ToString(dr["unboundscript"]) == "FORCED";
+		try
+		{
+			if(!lc.isforced)
+			{
+				lc.isforced = Convert.ToBoolean(dr["isforced"]);
+			}
+		}
+		catch
+		{
+		}
 		lc.data = null;
 		createdlistdata.Add(lc);
 	}

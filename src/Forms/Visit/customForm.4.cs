@@ -84,9 +84,11 @@ namespace SolriRel.Forms.Visit
                 // field opened the picker.
                 _activedateedit = (EditText)sender;
                 string[] dtstring = ((TextView)(EditText)sender).Text.Split('.');
+                // The "-" of a date not yet picked opens the picker on today.
+                if (dtstring.Length < 3) dtstring = string.Format("{0:dd.MM.yyyy}", DateTime.Today).Split('.');
                 // DatePickerDialog takes a zero-based month, so the month part is reduced by one:
-                // text "05.03.yyyy" opens the picker on day 5 of month index 2 (March). The text
-                // must stay in dd.MM.yyyy with exactly three dot-separated parts.
+                // text "05.03.yyyy" opens the picker on day 5 of month index 2 (March). Any other
+                // text must be in dd.MM.yyyy with exactly three dot-separated parts.
                 using (var datedlg = new DatePickerDialog(this.activity, DateDialog_Click, Convert.ToInt32(dtstring[2]), Convert.ToInt32(dtstring[1]) - 1, Convert.ToInt32(dtstring[0])))
                 {
                     datedlg.Show();
@@ -260,7 +262,7 @@ namespace SolriRel.Forms.Visit
                 cw.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 try
                 {
-                    if (dr["defval"].ToString().Trim() != "1") cw.Checked = true;
+                    if (dr["defval"].ToString().Trim() == "1") cw.Checked = true;
                 }
                 catch
                 { }

@@ -72,7 +72,15 @@ namespace SolriRel.Forms.Visit
                                 });
                                 
 
-                                Address ad = new Geocoder(activity).GetFromLocation(App.Current.lat, App.Current.lng, 1).FirstOrDefault();
+                                // With no network the lookup throws an IOException, and with no
+                                // geocoding service it may return null; either way the address
+                                // counts as not found.
+                                Address ad = null;
+                                try
+                                {
+                                    ad = new Geocoder(activity).GetFromLocation(App.Current.lat, App.Current.lng, 1).FirstOrDefault();
+                                }
+                                catch { }
                                 if (ad != null)
                                 {
                                     StringBuilder deviceAddress = new StringBuilder();
