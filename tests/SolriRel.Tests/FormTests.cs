@@ -83,12 +83,12 @@ namespace SolriRel.Tests
         }
 
         // Each field type of the sample form is filled, saved and shown again when the form reopens.
-        // Teslim Tarihi starts as "-" (no date picked yet); Kampanya Var starts checked (defval 1)
-        // and the check clears it.
+        // Teslim Tarihi, a STARTDATE, starts as "-" (no date picked yet); Kampanya Var starts
+        // checked (defval 1) and the check clears it.
         [Fact]
         public void FormSavesAndReopensAnswers()
         {
-            TestHost.Start(p => Replace(p, "mobilelayouts.xml", "<caption>Teslim Tarihi</caption>", "<caption>Teslim Tarihi</caption><sourcetable>-</sourcetable>"));
+            TestHost.Start(p => Replace(p, "mobilelayouts.xml", "<caption>Teslim Tarihi</caption>", "<caption>Teslim Tarihi</caption><sourcetable>-</sourcetable><formatstr>STARTDATE</formatstr>"));
             try
             {
                 OpenForm(1, "Mağaza Denetimi");
@@ -163,6 +163,23 @@ namespace SolriRel.Tests
                 Save();
                 Assert.True(AndroidHost.WaitFor(() => AndroidHost.Top is PoiActivity));
                 Assert.Equal(new object[] { 6L, 6L }, Rtyp1Unsent("masterlayoutid = 201"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Six tab names: the sixth in descending order (Detay) shares the fifth container.
+        [Fact]
+        public void SixTabsOpen()
+        {
+            TestHost.Start(p => VisitTests.Edit(p, "mobileattlayouts.xml", t =>
+            {
+                foreach (var r in t.Select("mobileformlayoutid >= 109 and mobileformlayoutid <= 112")) r["Tabname"] = "Ek" + r["mobileformlayoutid"];
+            }));
+            try
+            {
+                OpenForm(1, "Mağaza Denetimi");
+                Do("tap " + View("Detay", 0));
+                Assert.Contains("\"Fiyat\"", AndroidHost.Command("screen"));
             }
             finally { AndroidHost.Stop(); }
         }

@@ -205,17 +205,19 @@ namespace SolriRel.Forms.Visit
                 }
             }
             // The formatstr tags STARTDATE and ENDDATE keep a reference to the field and its
-            // parsed date. The DateTime constructor takes (year, month, day) with a one-based
-            // month, unlike the picker.
+            // parsed date ("-" counts as today, the day its picker opens on). The DateTime
+            // constructor takes (year, month, day) with a one-based month, unlike the picker.
             if (dr["formatstr"].ToString() == "STARTDATE")
             {
                 _startdate = ed;
                 string[] dtstring = ed.Text.Split('.');
+                if (dtstring.Length < 3) dtstring = string.Format("{0:dd.MM.yyyy}", DateTime.Today).Split('.');
                 _dtstart = new DateTime(Convert.ToInt32(dtstring[2]), Convert.ToInt32(dtstring[1]), Convert.ToInt32(dtstring[0]));
             }
             else if (dr["formatstr"].ToString() == "ENDDATE")
             {
                 string[] dtstring = ed.Text.Split('.');
+                if (dtstring.Length < 3) dtstring = string.Format("{0:dd.MM.yyyy}", DateTime.Today).Split('.');
                 _dtend = new DateTime(Convert.ToInt32(dtstring[2]), Convert.ToInt32(dtstring[1]), Convert.ToInt32(dtstring[0]));
                 _enddate = ed;
             }

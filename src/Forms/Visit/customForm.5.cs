@@ -814,7 +814,7 @@ namespace SolriRel.Forms.Visit
                         tbspec.SetIndicator(dv[i]["Tabname"].ToString());
 
                         // Only five content containers, tab1 to tab5, exist. A sixth distinct tab
-                        // gets no content set.
+                        // and those after it share tab5.
                         if (cvariable == 0)
                             tbspec.SetContent(Resource.Id.tab1);
                         else if (cvariable == 1)
@@ -823,7 +823,7 @@ namespace SolriRel.Forms.Visit
                             tbspec.SetContent(Resource.Id.tab3);
                         else if (cvariable == 3)
                             tbspec.SetContent(Resource.Id.tab4);
-                        else if (cvariable == 4)
+                        else
                             tbspec.SetContent(Resource.Id.tab5);
 
                         tb.AddTab(tbspec);

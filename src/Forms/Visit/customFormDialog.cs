@@ -166,7 +166,7 @@ namespace SolriRel.Forms.Visit
                             pRet = activity.FindViewById<LinearLayout>(0x7f08003d);
                         if (i == 3)
                             pRet = activity.FindViewById<LinearLayout>(0x7f08003e);
-                        if (i == 4)
+                        if (i >= 4)
                             pRet = activity.FindViewById<LinearLayout>(0x7f08003f);
                     }
                     else
@@ -179,7 +179,7 @@ namespace SolriRel.Forms.Visit
                             pRet = dlg.FindViewById<LinearLayout>(0x7f08003d);
                         if (i == 3)
                             pRet = dlg.FindViewById<LinearLayout>(0x7f08003e);
-                        if (i == 4)
+                        if (i >= 4)
                             pRet = dlg.FindViewById<LinearLayout>(0x7f08003f);
                     }
                 }
