@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Android.Host;
 using Xunit;
@@ -37,6 +38,53 @@ namespace SolriRel.Tests
                 screen = AndroidHost.Command("screen");
                 Assert.Contains("customplist (1 rows)", screen);
                 Assert.Contains("1. " + kept + "/", screen);
+
+                // A reload that fails (the form definitions are gone) leaves no stale row on the list.
+                File.Delete(Path.Combine(TestHost.Personal, "mobileforms.xml"));
+                Do("item customplist 0", "dialog 1");
+                Assert.Contains("customplist (0 rows)", AndroidHost.Command("screen"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Only the second menu action has a caption (FRMMNU1 names a layout row that is missing):
+        // the entry's menu offers it third, and it sets the field of its layout to 0.
+        [Fact]
+        public void MultiEntryMenuWithOnlyTheSecondAction()
+        {
+            TestHost.Start(p => File.WriteAllText(Path.Combine(p, "parameters.xml"), "<NewDataSet><parameters><param>FRMMNU1_0000003_0000999</param></parameters>" +
+                "<parameters><param>FRMMNU2_0000003_0000301</param></parameters></NewDataSet>"));
+            try
+            {
+                OpenForm(3, "Rakip Aktivite", true);
+                AddEntry("Süt");
+                Do("item customplist 0");
+                Assert.Contains("2) FORCED", AndroidHost.Command("screen"));
+                Do("dialog 2");
+                Assert.Contains("1. 0/Anadolu Gıda/", AndroidHost.Command("screen"));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
+        // Filter rows in another order (the barcode row first): each control starts from its own
+        // field's value and writes back to it.
+        [Fact]
+        public void FilterRowsInAnotherOrder()
+        {
+            TestHost.Start(p =>
+            {
+                string f = Path.Combine(p, "mobilefilters.xml"), x = File.ReadAllText(f);
+                int a = x.IndexOf("<mobilefilters>"), b = x.LastIndexOf("<mobilefilters>"), e = x.LastIndexOf("</NewDataSet>");
+                File.WriteAllText(f, x.Substring(0, a) + x.Substring(b, e - b) + x.Substring(a, b - a) + x.Substring(e));
+            });
+            try
+            {
+                OpenForm(2, "Raf Sayımı");
+                Do("tap " + View("Filtre", 0));
+                Do("type " + View("Ürün", 1) + " Ekm", "tap btnOk");
+                Assert.Contains("(1 rows)", AndroidHost.Command("screen"));
+                Do("tap " + View("Filtre", 0));
+                Assert.Contains(View("Ürün", 1) + " = \"Ekm\"", AndroidHost.Command("screen"));
             }
             finally { AndroidHost.Stop(); }
         }

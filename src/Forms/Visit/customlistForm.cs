@@ -27,7 +27,8 @@ namespace SolriRel.Forms.Visit
     {
         /// <summary>
         /// The index of each item is the e.Which value in item_DlgClick: 0 edit, 1 delete, 2 first
-        /// menu action, 3 second menu action.
+        /// menu action, 3 second menu action. Without a first caption the second action takes
+        /// index 2.
         /// </summary>
         private string[] selectitems;
         private ListView lst_;
@@ -159,7 +160,7 @@ namespace SolriRel.Forms.Visit
         /// <summary>
         /// Rebuilds the list on a worker thread behind a progress dialog that cannot be cancelled.
         /// lstdata is replaced before the thread starts, and the adapter is only rebuilt once the
-        /// thread has filled it.
+        /// thread has filled it (on a failure, with the entries loaded so far).
         /// </summary>
         private void FillCustomListMenu()
         {
@@ -277,6 +278,12 @@ namespace SolriRel.Forms.Visit
                 {
                     activity.RunOnUiThread(new System.Action(() =>
                     {
+                        // The old adapter's entries were cleared above: the list shows what was
+                        // loaded, so a tap finds its entry in lstdata.
+                        if (adapter != null)
+                            adapter.Dispose();
+                        adapter = new CustomListAdapter(activity, lstdata);
+                        lst_.Adapter = adapter;
                         activity.OnContentChanged();
                         Toast.MakeText(activity, ex.Message, ToastLength.Short).Show();
                     }));
@@ -502,7 +509,7 @@ namespace SolriRel.Forms.Visit
                 }
                 else
                 {
-                    if (e.Which == 2)//menu item
+                    if (e.Which == 2 && menuItemName != "")//menu item
                     {
                         if (isMenuitem)
                         {
@@ -530,7 +537,7 @@ namespace SolriRel.Forms.Visit
                     }
                     else
                     {
-                        if (e.Which==3)//menu item2
+                        if (e.Which >= 2)//menu item2
                         {
                             if (isMenuitem)
                             {
@@ -583,10 +590,11 @@ namespace SolriRel.Forms.Visit
                 selectitems[1] = Messages.TXT_DELETE();
                 if (isMenuitem)
                 {
-                    selectitems[2] = menuItemName;
+                    if (menuItemName != "")
+                        selectitems[2] = menuItemName;
 
                     if (menuItemName2 != "")
-                        selectitems[3] = menuItemName2;
+                        selectitems[sayi - 1] = menuItemName2;
                 }
                 builder.SetTitle(Messages.TXT_SELECTITEM);
                 builder.SetItems(selectitems, new EventHandler<DialogClickEventArgs>(item_DlgClick));

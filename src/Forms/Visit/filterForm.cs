@@ -59,7 +59,7 @@ namespace SolriRel.Forms.Visit
                     {
                         if (!this.isbackcalled)
                         {
-                            this.isbackcalled = false;
+                            this.isbackcalled = true;
                             // result stays false, so the caller treats the dialog as cancelled and
                             // values is left untouched.
                             result = false;
@@ -219,8 +219,8 @@ namespace SolriRel.Forms.Visit
         #region layout factory
 
         /// <summary>
-        /// Caption plus a spinner of lookup entries. ixf is the row's position among the filtered
-        /// definitions and picks the initial value from values.
+        /// Caption plus a spinner of lookup entries. ixf is the index of the row's target field name
+        /// in fieldnms and picks the initial value from values.
         /// </summary>
         private void CreateSingleSelectLayout(DataRowView dr, LinearLayout lay, int ixf)
         {
@@ -360,9 +360,8 @@ namespace SolriRel.Forms.Visit
 
         /// <summary>
         /// Builds one row per filter definition for this layoutid, in DataView order. Types other
-        /// than 1, 2 and 3 get no control but still use up their index, so ixf equals the row
-        /// position. values must therefore have at least as many entries as there are matching
-        /// rows.
+        /// than 1, 2 and 3 get no control. ixf is the index of the row's target field name in
+        /// fieldnms, the same index GetFilterValues writes back to.
         /// </summary>
         private void GenerateFilterControls()
         {
@@ -378,16 +377,17 @@ namespace SolriRel.Forms.Visit
 
                         for (int i = 0; i < dv.Count; i++)
                         {
+                            int ixf = fieldnms.IndexOf(dv[i]["targetfieldnm"].ToString());
                             switch (Convert.ToInt32(dv[i]["typ"]))
                             {
                                 case 1:
-                                    CreateSingleSelectLayout(dv[i], pnlCustomFilters, i);
+                                    CreateSingleSelectLayout(dv[i], pnlCustomFilters, ixf);
                                     break;
                                 case 2:
-                                    CreateCheckLayout(dv[i], pnlCustomFilters, i);
+                                    CreateCheckLayout(dv[i], pnlCustomFilters, ixf);
                                     break;
                                 case 3:
-                                    CreateEditTextLayout(dv[i], pnlCustomFilters, i);
+                                    CreateEditTextLayout(dv[i], pnlCustomFilters, ixf);
                                     break;
                             }
 
