@@ -91,6 +91,28 @@ namespace SolriRel.Tests
             finally { AndroidHost.Stop(); }
         }
 
+        // The question's image cannot be fetched (no server): the question still shows and its
+        // answer is saved; tapping the image only says so.
+        [Fact]
+        public void QuestionImageWithoutServer()
+        {
+            TestHost.Start(p => TestHost.WriteSettings(p, TestHost.FreePort()));
+            try
+            {
+                TestHost.Open<VisitActivity>(() =>
+                {
+                    App.Current.activepoi_id = 2;
+                    App.Current.isvisitwithsaveoption = true;
+                });
+                AndroidHost.Command("item listView1 " + Row("Rakip Anketi"));
+                Assert.Contains("lblThree \"1/1\"", AndroidHost.Command("type edtNot Kampanya var"));
+                Assert.DoesNotContain("crash:", AndroidHost.Command("tap ib1"));
+                AndroidHost.Command("tap btnOk");
+                Assert.True(AndroidHost.WaitFor(() => "Kampanya var".Equals(TestHost.Scalar("select wtxt from OutSurvey where surveyid = 2 and poiid = 2"))));
+            }
+            finally { AndroidHost.Stop(); }
+        }
+
         // On its own screen (SurveyActivity): "Hayır" (which unchecks "Evet", one choice at a time)
         // jumps to OrdNo 4, and prior goes back to OrdNo 1.
         [Fact]

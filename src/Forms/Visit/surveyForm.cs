@@ -226,9 +226,21 @@ namespace SolriRel.Forms.Visit
                 using (ParameterData param = Parameters.GetLocalParameters())
                 {
                     // The image is fetched through the server set in the local parameters, with
-                    // imgUrl passed as the query value.
-                    Bitmap im = GetImageBitmapFromUrl("http://" + param.url + "//agent//requestart.aspx?url=" + q.imgUrl);
-                    imgbtn.SetImageBitmap(im);
+                    // imgUrl passed as the query value. A failed download shows no image and a
+                    // toast; the question is still shown, so the screen, lastQ and activeNo agree.
+                    try
+                    {
+                        Bitmap im = GetImageBitmapFromUrl("http://" + param.url + "//agent//requestart.aspx?url=" + q.imgUrl);
+                        imgbtn.SetImageBitmap(im);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        imgbtn.SetImageBitmap(null);
+                        activity.RunOnUiThread(() =>
+                        {
+                            Toast.MakeText(activity, ex.Message, ToastLength.Long).Show();
+                        });
+                    }
                 }
 
             }
@@ -354,6 +366,8 @@ namespace SolriRel.Forms.Visit
                                             activity.OnContentChanged();
                                             Toast.MakeText(activity, "adt:" + er.Message, ToastLength.Long).Show();
                                         });
+                                        // Not saved with the old amount: the user corrects it first.
+                                        return;
                                     }
                                 }
                             }
@@ -587,9 +601,19 @@ namespace SolriRel.Forms.Visit
                             alert.SetView(btn);
                             using (AlertDialog dialog = alert.Create())
                             {
-                                Bitmap im = GetImageBitmapFromUrl("http://" + param.url + "//agent//requestart.aspx?url=" + lastQ.imgUrl);
-                                btn.SetImageBitmap(im);
-                                dialog.Show();
+                                try
+                                {
+                                    Bitmap im = GetImageBitmapFromUrl("http://" + param.url + "//agent//requestart.aspx?url=" + lastQ.imgUrl);
+                                    btn.SetImageBitmap(im);
+                                    dialog.Show();
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    activity.RunOnUiThread(() =>
+                                    {
+                                        Toast.MakeText(activity, ex.Message, ToastLength.Long).Show();
+                                    });
+                                }
                             }
                         }
                     }
