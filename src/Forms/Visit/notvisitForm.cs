@@ -112,12 +112,14 @@ namespace SolriRel.Forms.Visit
         }
         /// <summary>
         /// Replaces the location's reason: the delete runs before the insert, so at most one row
-        /// per poiid remains.
+        /// per poiid remains. Both run in one transaction, so a failed insert keeps the old row.
         /// </summary>
         private void Save()
         {
             using (TConnection con = new TConnection())
             {
+                con.Conn_Ac();
+                using (var tr = con.sqlConn.BeginTransaction())
                 using (TQuery t_ = new TQuery(con))
                 {
                     t_.Execute("delete from OutNotVisitReason " +
@@ -134,6 +136,7 @@ namespace SolriRel.Forms.Visit
                     t_.Sp_AddParameter("@description", DbType.String, 2000, edt.Text);
                     t_.Sp_Execute();
                     t_.Sp_ClearParameters();
+                    tr.Commit();
   }
             }
 
