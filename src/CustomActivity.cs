@@ -249,6 +249,8 @@ namespace SolriRel
 
 				StartActivityForResult(intent, 200);
 			}
+			else
+				iscameraopened = false;
 		}
 		
 		/// <summary>

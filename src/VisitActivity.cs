@@ -166,7 +166,8 @@ namespace SolriRel
 
 		/// <summary>
 		/// Creates the empty target file in the personal folder and hands its URI to the camera as
-		/// ExtraOutput. Request code is 200. If no camera app exists, nothing starts.
+		/// ExtraOutput. Request code is 200. If no camera app exists, nothing starts and
+		/// iscameraopened is cleared.
 		/// </summary>
 		public void TakeAPicture(string filename)
 		{
@@ -189,6 +190,8 @@ namespace SolriRel
 
 				StartActivityForResult(intent, 200);
 			}
+			else
+				iscameraopened = false;
 		}
 	}
 }

@@ -146,6 +146,9 @@ namespace SolriRel.Forms
                     activity.iscameraopened = true;
                     string fn = String.Format("ph{0}.jpg", System.Guid.NewGuid());
                     activity.TakeAPicture(fn);
+                    // No camera app: nothing started, so no photo is recorded.
+                    if (!activity.iscameraopened)
+                        return;
                     photos.Add(fn);
                     Toast.MakeText(activity, photos.Count.ToString() + ". Fotoğrafı çekiyorsunuz.", ToastLength.Long).Show();
                 }

@@ -513,7 +513,9 @@ namespace SolriRel.Forms.Visit
                         // A GUID name keeps each photo file name unique.
                         string fn = String.Format("ph{0}.jpg", System.Guid.NewGuid());
                         activity.TakeAPicture(fn);
-                        // The name is recorded as soon as the capture starts, and ShowQuestion's
+                        if (!activity.iscameraopened)
+                            return;
+                        // The name is recorded once the capture has started, and ShowQuestion's
                         // photo check counts these names. The toast shows the new count, for
                         // example "2." for the second photo.
                         lastQ.PhotoFile.Add(fn);
