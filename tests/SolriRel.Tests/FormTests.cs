@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Data;
 using System.Linq;
 using Android.Host;
 using Xunit;
@@ -61,19 +61,13 @@ namespace SolriRel.Tests
             return TestHost.Row("select " + columns + " from OutMobileData where formid = " + formid + " and layoutid = " + layoutid);
         }
 
-        // A prepare step's edit of the test's own copy of a data file: each text is replaced by the one after it.
-        static void Replace(string personal, string file, params string[] pairs)
+        // Puts more layouts on a form's tab (the table of mobileattlayouts.xml).
+        static void AddLayouts(DataTable t, int formid, string tab, params int[] layoutids)
         {
-            string path = Path.Combine(personal, file), s = File.ReadAllText(path);
-            for (int i = 0; i < pairs.Length; i += 2) s = s.Replace(pairs[i], pairs[i + 1]);
-            File.WriteAllText(path, s);
-        }
-
-        // The Replace pair that puts more layouts on a form's tab in mobileattlayouts.xml.
-        static string[] AddLayouts(int formid, string tab, params int[] layoutids)
-        {
-            return new[] { "</NewDataSet>", string.Concat(layoutids.Select(l => "<mobileattlayouts><mobileformid>" + formid + "</mobileformid><mobileformlayoutid>" + l +
-                "</mobileformlayoutid><Tabname>" + tab + "</Tabname></mobileattlayouts>")) + "</NewDataSet>" };
+            foreach (int l in layoutids)
+            {
+                DataRow r = t.NewRow(); r["mobileformid"] = formid; r["mobileformlayoutid"] = l; r["Tabname"] = tab; t.Rows.Add(r);
+            }
         }
 
         // Every row saved under the condition, and those with rtyp 1 and issend 0.
@@ -88,7 +82,10 @@ namespace SolriRel.Tests
         [Fact]
         public void FormSavesAndReopensAnswers()
         {
-            TestHost.Start(p => Replace(p, "mobilelayouts.xml", "<caption>Teslim Tarihi</caption>", "<caption>Teslim Tarihi</caption><sourcetable>-</sourcetable><formatstr>STARTDATE</formatstr>"));
+            TestHost.Start(p => TestHost.Edit(p, "mobilelayouts.xml", t =>
+            {
+                DataRow r = t.Select("caption = 'Teslim Tarihi'")[0]; r["sourcetable"] = "-"; r["formatstr"] = "STARTDATE";
+            }));
             try
             {
                 OpenForm(1, "Mağaza Denetimi");
@@ -122,7 +119,7 @@ namespace SolriRel.Tests
         [Fact]
         public void PointInfoSavesWithItsRtyp()
         {
-            TestHost.Start(p => Replace(p, "mobileattlayouts.xml", AddLayouts(4, "Müşteri", 101, 104, 105, 107)));
+            TestHost.Start(p => TestHost.Edit(p, "mobileattlayouts.xml", t => AddLayouts(t, 4, "Müşteri", 101, 104, 105, 107)));
             try
             {
                 TestHost.Open<CustomActivity>(() =>
@@ -148,7 +145,7 @@ namespace SolriRel.Tests
         [Fact]
         public void SubFormRowsSaveWithTheirRtyp()
         {
-            TestHost.Start(p => Replace(p, "mobileattlayouts.xml", AddLayouts(7, "Detay", 101, 107)));
+            TestHost.Start(p => TestHost.Edit(p, "mobileattlayouts.xml", t => AddLayouts(t, 7, "Detay", 101, 107)));
             try
             {
                 TestHost.Open<CustomActivity>(() =>
@@ -171,7 +168,7 @@ namespace SolriRel.Tests
         [Fact]
         public void SixTabsOpen()
         {
-            TestHost.Start(p => VisitTests.Edit(p, "mobileattlayouts.xml", t =>
+            TestHost.Start(p => TestHost.Edit(p, "mobileattlayouts.xml", t =>
             {
                 foreach (var r in t.Select("mobileformlayoutid >= 109 and mobileformlayoutid <= 112")) r["Tabname"] = "Ek" + r["mobileformlayoutid"];
             }));
@@ -190,7 +187,11 @@ namespace SolriRel.Tests
         [Fact]
         public void SaveAndDateRulesRefuse()
         {
-            TestHost.Start(p => Replace(p, "mobilelayouts.xml", "<caption>Notlar</caption>", "<caption>Notlar</caption><isforced>true</isforced>", "CHENB3|", "CHENB3,13|"));
+            TestHost.Start(p => TestHost.Edit(p, "mobilelayouts.xml", t =>
+            {
+                t.Select("caption = 'Notlar'")[0]["isforced"] = "true";
+                DataRow r = t.Select("unboundscript LIKE 'CHENB3|*'")[0]; r["unboundscript"] = r["unboundscript"].ToString().Replace("CHENB3|", "CHENB3,13|");
+            }));
             try
             {
                 OpenForm(1, "Mağaza Denetimi");

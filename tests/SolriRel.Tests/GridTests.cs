@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using Android.Host;
@@ -71,12 +72,13 @@ namespace SolriRel.Tests
         [Fact]
         public void FilterRowsInAnotherOrder()
         {
-            TestHost.Start(p =>
+            TestHost.Start(p => TestHost.Edit(p, "mobilefilters.xml", t =>
             {
-                string f = Path.Combine(p, "mobilefilters.xml"), x = File.ReadAllText(f);
-                int a = x.IndexOf("<mobilefilters>"), b = x.LastIndexOf("<mobilefilters>"), e = x.LastIndexOf("</NewDataSet>");
-                File.WriteAllText(f, x.Substring(0, a) + x.Substring(b, e - b) + x.Substring(a, b - a) + x.Substring(e));
-            });
+                DataRow barcode = t.Select("typ = 4")[0], first = t.NewRow();
+                first.ItemArray = barcode.ItemArray;
+                t.Rows.Remove(barcode);
+                t.Rows.InsertAt(first, 0);
+            }));
             try
             {
                 OpenForm(2, "Raf Sayımı");
@@ -130,7 +132,7 @@ namespace SolriRel.Tests
         [Fact]
         public void RecycledRowViewShowsItsOwnRow()
         {
-            TestHost.Start(p => VisitTests.Edit(p, "mobilefields.xml", t => t.Select("fieldnm = 'intval1'")[0]["sourcetable"] = ""));
+            TestHost.Start(p => TestHost.Edit(p, "mobilefields.xml", t => t.Select("fieldnm = 'intval1'")[0]["sourcetable"] = ""));
             try
             {
                 OpenForm(2, "Raf Sayımı");
@@ -140,7 +142,7 @@ namespace SolriRel.Tests
                 Assert.True(AndroidHost.WaitFor(() => !(AndroidHost.Top is CustomActivity)));
 
                 // "Stokta" on by default: only Süt (Var checked) is shown at first.
-                VisitTests.Edit(TestHost.Personal, "mobilefilters.xml", t => t.Select("id = 2013")[0]["defaultvalue"] = "1");
+                TestHost.Edit(TestHost.Personal, "mobilefilters.xml", t => t.Select("id = 2013")[0]["defaultvalue"] = "1");
                 OpenForm(2, "Raf Sayımı");
                 Do("type " + View("Süt 1L", 7) + " abc", "tap " + View("Barkod", 0), "scan 8690000000028");
                 Assert.Contains(" " + View("Ekmek", 7) + " = \"\"", AndroidHost.Command("screen"));

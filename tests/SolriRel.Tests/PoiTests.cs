@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using Android.Host;
 using Xunit;
@@ -82,8 +83,7 @@ namespace SolriRel.Tests
             {
                 File.WriteAllText(Path.Combine(p, "parameters.xml"),
                     "<NewDataSet><parameters><param>ISMANAGER</param></parameters><parameters><param>MNGRPFLD_region</param></parameters></NewDataSet>");
-                string f = Path.Combine(p, "pois.xml");
-                File.WriteAllText(f, File.ReadAllText(f).Replace("<region>AVRUPA</region>", "<region></region>"));
+                TestHost.Edit(p, "pois.xml", t => { foreach (DataRow r in t.Select("region = 'AVRUPA'")) r["region"] = ""; });
             });
             try
             {

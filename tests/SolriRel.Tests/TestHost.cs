@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -56,6 +57,18 @@ namespace SolriRel.Tests
                     r.GetValues(v);
                     return v;
                 }
+            }
+        }
+
+        // A prepare step's edit of the test's own copy of a data file (its first table), saved with its schema.
+        public static void Edit(string personal, string file, Action<DataTable> edit)
+        {
+            string path = Path.Combine(personal, file);
+            using (DataSet ds = new DataSet())
+            {
+                ds.ReadXml(path);
+                edit(ds.Tables[0]);
+                ds.WriteXml(path, XmlWriteMode.WriteSchema);
             }
         }
 

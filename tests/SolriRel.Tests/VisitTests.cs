@@ -11,17 +11,6 @@ namespace SolriRel.Tests
 {
     public class VisitTests
     {
-        internal static void Edit(string personal, string file, Action<DataTable> edit)
-        {
-            string path = Path.Combine(personal, file);
-            using (DataSet ds = new DataSet())
-            {
-                ds.ReadXml(path);
-                edit(ds.Tables[0]);
-                ds.WriteXml(path, XmlWriteMode.WriteSchema);
-            }
-        }
-
         // An unsent answer of the form at point 1.
         static void AddFormData(int formid)
         {
@@ -48,7 +37,7 @@ namespace SolriRel.Tests
             // the stand-in server, which serves a copy of the data.
             string screen = StartVisit(p =>
             {
-                Edit(p, "mobileforms.xml", t => { foreach (DataRow r in t.Select("id = 6")) r.Delete(); });
+                TestHost.Edit(p, "mobileforms.xml", t => { foreach (DataRow r in t.Select("id = 6")) r.Delete(); });
                 server = TestHost.Serve(p, false, out _);
             }, () => AddFormData(2));
             try
@@ -86,7 +75,7 @@ namespace SolriRel.Tests
         [Fact]
         public void FormGates()
         {
-            StartVisit(p => Edit(p, "parameters.xml", t =>
+            StartVisit(p => TestHost.Edit(p, "parameters.xml", t =>
             {
                 foreach (string prm in new[] { "FRMORD", "FRMCHK_0000003_select count(*) as LN from OutDuties_Önce görevleri cevaplayınız!" })
                 {
@@ -110,7 +99,7 @@ namespace SolriRel.Tests
         [Fact]
         public void FirstVisitFormOpensOnce()
         {
-            StartVisit(p => Edit(p, "mobileforms.xml", t => t.Select("id = 7")[0]["isaftervisit"] = true), null,
+            StartVisit(p => TestHost.Edit(p, "mobileforms.xml", t => t.Select("id = 7")[0]["isaftervisit"] = true), null,
                 () => AndroidHost.Top is CustomActivity && App.Current.customid == 7);
             try
             {
@@ -132,11 +121,11 @@ namespace SolriRel.Tests
             StartVisit(p =>
             {
                 if (missing == "duty")  // mandatory store duty 3 also at point 1
-                    Edit(p, "dutypois.xml", t => { DataRow r = t.NewRow(); r["dutyid"] = 3; r["poiid"] = 1; t.Rows.Add(r); });
+                    TestHost.Edit(p, "dutypois.xml", t => { DataRow r = t.NewRow(); r["dutyid"] = 3; r["poiid"] = 1; t.Rows.Add(r); });
                 if (missing == "form" || missing == "multi")
-                    Edit(p, "mobileforms.xml", t => t.Select(missing == "form" ? "id = 1" : "id = 3")[0]["ismandatory"] = true);
+                    TestHost.Edit(p, "mobileforms.xml", t => t.Select(missing == "form" ? "id = 1" : "id = 3")[0]["ismandatory"] = true);
                 if (missing == "gps")
-                    Edit(p, "parameters.xml", t => { DataRow r = t.NewRow(); r["param"] = "GPSONEXIT"; t.Rows.Add(r); });
+                    TestHost.Edit(p, "parameters.xml", t => { DataRow r = t.NewRow(); r["param"] = "GPSONEXIT"; t.Rows.Add(r); });
             });
             try
             {
